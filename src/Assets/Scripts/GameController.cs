@@ -1620,6 +1620,10 @@ public class GameController : MonoBehaviour
 	{
 		audio_ctrl.PlaySE(audio_id);
 	}
+	public void PlaySE(int audio_id)
+	{
+		audio_ctrl.PlaySE(audio_id);
+	}
 	
 	//PlzSCRATCHSE
 	public void ScratchAnimationSE()

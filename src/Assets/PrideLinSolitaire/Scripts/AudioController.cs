@@ -41,6 +41,21 @@ public class AudioController : MonoBehaviour {
     public const int SE_SHAKE = 16;
     public const int SE_WIND = 17;
 
+    // GameControllerが使うSE・BGMの名前
+    public enum SE {
+        HEAL = SE_HEAL,
+        SKILL = SE_SKILL_START,
+        SUGGEST = SE_BUBU,
+        HIT_DAMAGE = SE_ATTACK,
+        SCRATCH_END = SE_DAMAGE,
+        GAME_CLEAR = SE_GAME_CLEAR,
+        BOSS_BATTLE = SE_WARNING,
+    }
+
+    public enum BGM {
+        BGM_6 = 6,
+    }
+
     //=============================
     // Private Value
     private int bgm_id = THEME_OF_DHL;
@@ -73,6 +88,10 @@ public class AudioController : MonoBehaviour {
             return;
         }
         audio.PlayOneShot(audio_se_holder[audio_id]);
+    }
+
+    public void PlaySE(SE audio_id) {
+        PlaySE((int)audio_id);
     }
 
     /// <summary>
@@ -122,6 +141,10 @@ public class AudioController : MonoBehaviour {
         audio.clip = audio_bgm_holder[audio_id-1];
         audio.loop = true;
         audio.Play();
+    }
+
+    public void PlayBGM(BGM audio_id) {
+        PlayBGM((int)audio_id);
     }
 
     /// <summary>
