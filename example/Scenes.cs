@@ -38,6 +38,16 @@ namespace Example
 			return button;
 		}
 
+		/// <summary>Blank sprites named after the inspector's arrays, so that what is shown can be read back.</summary>
+		static void Art(SpriteHolder holder)
+		{
+			foreach (System.Reflection.FieldInfo f in typeof(SpriteHolder).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+			{
+				Sprite[] sprites = (Sprite[])f.GetValue(holder);
+				for (int i = 0; i < sprites.Length; i++) sprites[i] = new Sprite(f.Name + i);
+			}
+		}
+
 		public static void Register()
 		{
 			Host.RegisterLevel(0, Home);
@@ -76,7 +86,7 @@ namespace Example
 			}
 			else controller.AddComponent<GameController>();
 			controller.AddComponent<AnimationController>();
-			controller.AddComponent<SpriteHolder>();
+			Art(controller.AddComponent<SpriteHolder>());
 
 			GameObject audio = new GameObject("AudioController");
 			AudioController audio_ctrl = audio.AddComponent<AudioController>();
