@@ -158,7 +158,9 @@ namespace Example
 				GameObject bubble = Child(go, "CharaBubble");
 				bubble.AddComponent<SpriteRenderer>();
 				bubble.AddComponent<BoxCollider2D>();
-				Child(go, "SabaoBurst").AddComponent<Animator>().entry_state = "Wait";
+				Animator burst = Child(go, "SabaoBurst").AddComponent<Animator>();
+				burst.entry_state = "Wait";
+				burst.state_time = 0.3f;
 				Child(go, "SabaoSkillReady").AddComponent<Animator>();
 			});
 			Host.RegisterPrefab("Prefab/AnimationPrefab/BattleStartText", go =>

@@ -112,11 +112,12 @@ namespace UnityEngine
 
 	/// <summary>
 	/// The controller asset is missing, so the host may give an entry state (a played state returns to it
-	/// after STATE_TIME) and clip events (when a bool turns true, a message is sent to the object STATE_TIME later).
+	/// after state_time, the clip's length) and clip events (when a bool turns true, a message is sent to the object 0.5 s later).
 	/// </summary>
 	public class Animator : Behaviour
 	{
 		public const float STATE_TIME = 0.5f;
+		public float state_time = STATE_TIME;
 		public string entry_state;
 		public Dictionary<string, string> bool_events = new Dictionary<string, string>();
 		string state;
@@ -130,7 +131,7 @@ namespace UnityEngine
 		public void Play(string state_name)
 		{
 			state = state_name;
-			state_timer = STATE_TIME;
+			state_timer = state_time;
 		}
 
 		public void SetBool(string name, bool value)
