@@ -198,6 +198,7 @@ namespace Example
 				icon.AddComponent<SpriteRenderer>();
 				for (int i = 0; i < 2; i++) Child(icon, i.ToString()).AddComponent<SpriteRenderer>();
 				Child(Child(go, "MissParent"), "MissText").AddComponent<SpriteRenderer>();
+				Child(Child(Child(go, "MagicianImage"), "MagicParticle"), "MagicParticleGlow");
 			});
 			Host.RegisterPrefab("Prefab/EffectPrefab/EnemyDamageText", go =>
 			{
