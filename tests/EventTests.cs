@@ -1,0 +1,65 @@
+using System.Linq;
+using Example;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 12, the colosseum event, and job 16, the home scene's sounds.</summary>
+public class EventTests
+{
+	static void Colosseum(JsonData d)
+	{
+		for (int i = 0; i < 13; i++) d["card"]["card_attribute"][i] = "red";
+		d["enemy"]["character"]["1"]["hitpoint"] = 100000;
+		d["appendix"]["character_effect"] = JsonMapper.ToObject("[{\"effect\":\"2\",\"effect_type\":\"3\"},{\"effect\":\"1.5\",\"effect_type\":\"1\"}]");
+		d["appendix"]["effect_condition"]["3"]["start_combo"] = "2";
+		d["appendix"]["ranking_point_result"] = JsonMapper.ToObject("[{\"data_type\":\"3\",\"ranking_point\":\"350\"}]");
+		d["appendix"]["point"] = JsonMapper.ToObject("{\"perfect_point\":\"200\",\"battle_enemy_defeat_point_total\":120,\"battle_character_effect_point_total\":30,"
+			+ "\"stage_enemy_defeat_point_total\":240,\"stage_character_effect_point_total\":40,\"stage_perfect_point_total\":0}");
+	}
+
+	static string Digit(string path) { return Play.Find(path).GetComponent<SpriteRenderer>().sprite.name; }
+
+	[Fact]
+	public void Colosseum_shows_the_score_and_the_magician_turns_a_miss_into_a_hit()
+	{
+		App app = Play.Start(Play.Battle(Colosseum));
+		Assert.Equal(new[] { "times_number0", "times_number8", "times_number2" },
+			new[] { "0", "1", "2" }.Select(n => Digit("ColosseumScoreBoard/" + n)));
+		Assert.False(Play.Find("ColosseumScoreBoard/3").GetComponent<SpriteRenderer>().enabled);
+		Assert.Equal("times_number2", Digit("MagicianSkill/MagicianSkillIcon/0"));
+		app.Gesture(Play.Winning());
+		app.Gesture(Play.Winning());
+		app.Gesture(Play.Losing());
+		app.Run(8);
+		Assert.Equal(500, Play.TeamHp);
+		Assert.Equal(3, (int)Play.Data["battle"]["combo"]);
+		Assert.Equal(4, Play.Current);
+		Assert.Equal("1", Play.Data["appendix"]["character_effect"][0]["effect"].ToString());
+		Assert.Equal("times_number1", Digit("MagicianSkill/MagicianSkillIcon/0"));
+		Assert.True(Constants.touch_ok_flg);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void Home_plays_the_sounds_the_web_page_asks_for()
+	{
+		App app = new App();
+		app.output = s => { };
+		app.Home();
+		app.Run(1);
+		app.Gesture("se 37");
+		app.Gesture("se 99");
+		AudioSource audio = Play.Find("WebView").audio;
+		Assert.Equal(new[] { "se2" }, audio.oneShots.Select(c => c.name));
+		Assert.Equal(0, NativePlugin.instance.se_id);
+		app.Gesture("bgm 3");
+		Assert.Equal("bgm3", audio.clip.name);
+		Assert.True(audio.loop && audio.isPlaying);
+		app.Gesture("fadeout");
+		Assert.False(audio.isPlaying);
+		app.Gesture("bgm 0");
+		Assert.Null(audio.clip);
+		Assert.False(audio.loop);
+	}
+}
