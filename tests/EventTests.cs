@@ -42,6 +42,27 @@ public class EventTests
 	}
 
 	[Fact]
+	public void Colosseum_perfect_shows_its_points_then_the_new_record_on_the_last_battle()
+	{
+		App app = Play.Start(Play.Battle(d => { Colosseum(d); d["battle"]["battle_count"] = 2; }));
+		for (int card = 1; card <= 12; card++) app.Gesture(Play.Winning());
+		app.Run(10);
+		EventPerfectImage image = Play.Find("EventPerfectImage").GetComponent<EventPerfectImage>();
+		Assert.True(image.IsDoneAnimation);
+		Assert.Equal(new[] { "blank0", "blank0", "blank2" }, new[] { "0", "1", "2" }.Select(n => Digit("EventPerfectImage/" + n)));
+		Assert.NotNull(Play.Find("TouchText"));
+		Assert.Empty(app.posts);
+		app.Gesture("touch");
+		app.Run(6);
+		Assert.True(Play.Find("EventNewRecordImage").GetComponent<EventNewRecordImage>().IsDoneAnimation);
+		Assert.Empty(app.posts);
+		app.Gesture("touch");
+		app.Run(4);
+		Assert.Equal("win", (string)JsonMapper.ToObject(app.posts.Last())["battle"]["action_type"]);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void Home_plays_the_sounds_the_web_page_asks_for()
 	{
 		App app = new App();
