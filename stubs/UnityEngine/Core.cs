@@ -89,7 +89,6 @@ namespace UnityEngine
 		{
 			get { return active_self && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -303,7 +302,6 @@ namespace UnityEngine
 
 		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z); }
-		public void Translate(Vector3 v) { position += v; }
 
 		public int childCount { get { return children.Count(c => !c.destroyed); } }
 		public Transform GetChild(int index) { return children.Where(c => !c.destroyed).ElementAt(index); }

@@ -140,8 +140,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 		public static void SetString(string key, string value) { values[key] = value; }
 		public static string GetString(string key, string default_value = "") { return values.TryGetValue(key, out string v) ? v : default_value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void Save() { }
 		public static void DeleteAll() { values.Clear(); }
 	}
 
