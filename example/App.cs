@@ -116,9 +116,15 @@ namespace Example
 			return Camera.main.WorldToScreenPoint(go.transform.position);
 		}
 
+		/// <summary>The top card: the tutorial keeps it in TutrialController.currentNumber only.</summary>
+		static int Current()
+		{
+			return Application.loadedLevel == 1 ? TutrialController.currentNumber : (int)JsonBattleData.json_data["battle"]["current_number"];
+		}
+
 		static Vector2 TopCard()
 		{
-			return ScreenOf("Card" + (int)JsonBattleData.json_data["battle"]["current_number"] + "/CardFront");
+			return ScreenOf("Card" + Current() + "/CardFront");
 		}
 
 		/// <summary>One gesture line: up, down, right, hold, tap NAME, press NAME, touch, wait SECONDS; home: se N, bgm N, fadeout.</summary>
@@ -202,14 +208,16 @@ namespace Example
 			}
 			JsonData d = JsonBattleData.json_data;
 			if (d == null || !JsonBattleData.wwwFlag) return "[state] loading";
-			int current = (int)d["battle"]["current_number"];
+			int current = Current();
 			string enemies = string.Join(" ", Enumerable.Range(1, JsonBattleData.enemyLength)
 				.Select(i => (int)d["enemy"]["character"]["" + i]["hitpoint"] + "/" + (int)d["enemy"]["character"]["" + i]["max_hitpoint"]));
 			return "[state] card " + current + "/13 (" + (int)d["card"]["card_number"][current - 1] + " " + (string)d["card"]["card_attribute"][current - 1] + ")"
 				+ " combo " + (int)d["battle"]["combo"]
 				+ " team " + (int)d["team"]["status"]["total_hitpoint"] + "/" + (int)d["team"]["status"]["max_total_hitpoint"]
 				+ " enemies " + enemies
-				+ " money " + (int)d["battle"]["money"] + " treasure " + (int)d["battle"]["treasure_count"];
+				+ " money " + (int)d["battle"]["money"] + " treasure " + (int)d["battle"]["treasure_count"]
+				+ (Application.loadedLevel == 1 && GameObject.Find("GameController/TutrialPopUp").renderer.enabled
+					? " pop-up " + GameObject.Find("GameController/TutrialPopUp").GetComponent<SpriteRenderer>().sprite.name : "");
 		}
 
 		public void Print()

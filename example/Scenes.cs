@@ -7,10 +7,10 @@ namespace Example
 {
 	public static class Scenes
 	{
-		static Sprite[] Blank(int count)
+		static Sprite[] Blank(int count, string name = "blank")
 		{
 			Sprite[] sprites = new Sprite[count];
-			for (int i = 0; i < count; i++) sprites[i] = new Sprite("blank" + i);
+			for (int i = 0; i < count; i++) sprites[i] = new Sprite(name + i);
 			return sprites;
 		}
 
@@ -81,8 +81,8 @@ namespace Example
 				controller.AddComponent<JsonBattleData>();
 				controller.AddComponent<Constants>();
 				TutrialController t = controller.AddComponent<TutrialController>();
-				t.tutrial_pop_ups = Blank(24);
-				Child(controller, "TutrialPopUp");
+				t.tutrial_pop_ups = Blank(24, "tutrial_pop_up");
+				Child(controller, "TutrialPopUp").AddComponent<SpriteRenderer>().enabled = false;
 			}
 			else controller.AddComponent<GameController>();
 			controller.AddComponent<AnimationController>();

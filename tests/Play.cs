@@ -48,6 +48,16 @@ public static class Play
 		return app;
 	}
 
+	/// <summary>Tutorial 1 or 2 (level 1) started from the example with its data.</summary>
+	public static App Tutorial(int number)
+	{
+		App app = new App();
+		app.output = s => { };
+		app.Tutorial(number, File.ReadAllText("example/data/tutorial.json"));
+		app.Run(App.SETTLE);
+		return app;
+	}
+
 	public static JsonData Data { get { return JsonBattleData.json_data; } }
 	public static int Current { get { return (int)Data["battle"]["current_number"]; } }
 	public static int Card(int number) { return (int)Data["card"]["card_number"][number - 1]; }
