@@ -31,6 +31,8 @@ public class TutorialTests
 	public void Tutorial1_pop_ups_wait_for_touches_and_flicks_then_the_team_attacks_and_it_goes_home()
 	{
 		App app = Play.Tutorial(1);
+		Assert.Equal("tutrial_pop_up0", PopUp());
+		Assert.Null(GameObject.Find("Card2"));
 		Gestures(app, "wait 1", "touch", "wait 1");
 		Assert.Equal("tutrial_pop_up1", PopUp());
 		Assert.NotNull(GameObject.Find("Card2"));
