@@ -32,6 +32,7 @@ namespace Example
 			JsonBattleData.background = null;
 			JsonBattleData.json_data = null;
 			Constants.touch_ok_flg = false;
+			GameController.currentNumber = 0;
 			Controller.isContinueAfter = false;
 			WebViewController.game_start_init = false;
 			typeof(WebViewSEController).GetField("init_flag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
