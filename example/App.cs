@@ -113,7 +113,7 @@ namespace Example
 			GameObject go = name.StartsWith("Enemy") ? GameObject.Find(name + "/EnemyBody")
 				: name.StartsWith("Sabao") ? GameObject.Find(name + "/CharaBubble")
 				: GameObject.Find(name);
-			if (go == null) throw new ArgumentException("no object " + name + " on the screen");
+			if (go == null) throw new ArgumentException("no " + name + " on the screen");
 			return Camera.main.WorldToScreenPoint(go.transform.position);
 		}
 
@@ -125,14 +125,20 @@ namespace Example
 
 		static Vector2 TopCard()
 		{
+			if (JsonBattleData.json_data == null) throw new ArgumentException("no card on the screen");
 			return ScreenOf("Card" + Current() + "/CardFront");
 		}
 
-		/// <summary>One gesture line: up, down, right, hold, tap NAME, press NAME, touch, wait SECONDS; home: se N, bgm N, fadeout.</summary>
+		/// <summary>One gesture line: up, down, right, hold, tap NAME, press NAME, touch, wait SECONDS; home: se N, bgm N, fadeout.
+		/// A line that names nothing on the screen, or is not a gesture, throws ArgumentException.</summary>
 		public void Gesture(string line)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0 || words[0].StartsWith("#")) return;
+			float number = 0;
+			bool numeric = words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number);
+			if ((words[0] == "wait" || words[0] == "se" || words[0] == "bgm") && !numeric) throw new ArgumentException(words[0] + " needs a number");
+			if ((words[0] == "tap" || words[0] == "press") && words.Length < 2) throw new ArgumentException(words[0] + " needs a name");
 			switch (words[0])
 			{
 				case "up":
@@ -165,11 +171,11 @@ namespace Example
 					Touch(new Vector2(10, 950), TouchPhase.Ended);
 					break;
 				case "wait":
-					Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+					Run(number);
 					return;
-				case "se": NativePlugin.instance.se_id = int.Parse(words[1]); break;
+				case "se": NativePlugin.instance.se_id = (int)number; break;
 				case "bgm":
-					NativePlugin.instance.bgm_id = int.Parse(words[1]);
+					NativePlugin.instance.bgm_id = (int)number;
 					NativePlugin.instance.bgm_init = true;
 					break;
 				case "fadeout": NativePlugin.instance.se_fadeout = true; break;
@@ -195,7 +201,26 @@ namespace Example
 			return lines;
 		}
 
-		/// <summary>One line read from JsonBattleData.json_data (battle levels) or the AudioSource (home).</summary>
+		/// <summary>The number shown by the digit sprites path/0 (ones), path/1, …, put after label; empty when none shows.</summary>
+		static string Shown(string label, string path)
+		{
+			string number = "";
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject digit = GameObject.Find(path + "/" + i);
+				SpriteRenderer r = digit == null ? null : digit.GetComponent<SpriteRenderer>();
+				if (r != null && r.enabled && r.sprite != null) number = r.sprite.name.Substring(r.sprite.name.Length - 1) + number;
+			}
+			return number.Length == 0 ? "" : label + number;
+		}
+
+		static string Text(GameObject modal, string name)
+		{
+			return string.Join(" ", modal.transform.Find(name).GetComponent<GUIText>().text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		/// <summary>One line read from JsonBattleData.json_data (battle levels) or the AudioSource (home),
+		/// with the colosseum's numbers and the open modal as the screen shows them.</summary>
 		public static string StateLine()
 		{
 			if (Application.loadedLevel == 0)
@@ -208,8 +233,9 @@ namespace Example
 					+ " se " + string.Join(",", a.oneShots.Select(c => c.name));
 			}
 			JsonData d = JsonBattleData.json_data;
-			if (d == null || !JsonBattleData.wwwFlag) return "[state] loading";
+			if (d == null || GameObject.Find("Loading") != null) return "[state] loading";
 			int current = Current();
+			GameObject record = GameObject.Find("EventNewRecordImage"), modal = GameObject.Find("ModalParent/ModalSmall");
 			string enemies = string.Join(" ", Enumerable.Range(1, JsonBattleData.enemyLength)
 				.Select(i => (int)d["enemy"]["character"]["" + i]["hitpoint"] + "/" + (int)d["enemy"]["character"]["" + i]["max_hitpoint"]));
 			return "[state] card " + current + "/13 (" + (int)d["card"]["card_number"][current - 1] + " " + (string)d["card"]["card_attribute"][current - 1] + ")"
@@ -218,7 +244,10 @@ namespace Example
 				+ " enemies " + enemies
 				+ " money " + (int)d["battle"]["money"] + " treasure " + (int)d["battle"]["treasure_count"]
 				+ (Application.loadedLevel == 1 && GameObject.Find("GameController/TutrialPopUp").renderer.enabled
-					? " pop-up " + GameObject.Find("GameController/TutrialPopUp").GetComponent<SpriteRenderer>().sprite.name : "");
+					? " pop-up " + GameObject.Find("GameController/TutrialPopUp").GetComponent<SpriteRenderer>().sprite.name : "")
+				+ Shown(" score ", "ColosseumScoreBoard") + Shown(" charm ", "MagicianSkill/MagicianSkillIcon") + Shown(" perfect point ", "EventPerfectImage")
+				+ (record != null && record.renderer.enabled ? " NEW RECORD" : "")
+				+ (modal == null ? "" : " modal " + Text(modal, "TitleText") + " " + Text(modal, "MainText"));
 		}
 
 		public void Print()

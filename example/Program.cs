@@ -28,7 +28,8 @@ namespace Example
 			{
 				if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
 				Console.WriteLine("> " + line.Trim());
-				app.Gesture(line);
+				try { app.Gesture(line); }
+				catch (ArgumentException e) { Console.WriteLine(e.Message); }
 				app.Print();
 			}
 			return 0;
