@@ -24,7 +24,7 @@ namespace Example
 			app.Run(App.SETTLE);
 			app.Print();
 			string line;
-			while (!Console.IsInputRedirected ? false : (line = Console.ReadLine()) != null)
+			while ((line = Console.ReadLine()) != null)
 			{
 				if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
 				Console.WriteLine("> " + line.Trim());
