@@ -96,9 +96,12 @@ public class EndTests
 		app.Run(1);
 		Assert.Contains(app.requests, r => r.Key == "ContinueBillingViewInit");
 		Assert.Equal(9, (int)Play.Data["battle"]["money_item_count"]);
+		SabaoParentClass team = Play.Find("SabaoParent").GetComponent<SabaoParentClass>();
+		team.Damage(50);
 		app.Gesture("tap ButtonYes");
 		Assert.Equal("continue", Action(app));
 		Assert.Equal(500, Play.TeamHp);
+		Assert.Equal(500, team.hp);
 		Assert.True(Constants.touch_ok_flg);
 		app.Gesture(Play.Losing());
 		Assert.True(Play.Logged("Result:WIN"));

@@ -38,6 +38,13 @@ public class TurnTests
 		Assert.Equal(450, Play.TeamHp);
 		Assert.Equal(0, (int)Play.Data["battle"]["combo"]);
 		Assert.Empty(Host.errors);
+		EffectParentClass effects = Play.Find("EffectParent").GetComponent<EffectParentClass>();
+		effects.ComboAnimation(0f, 1);
+		app.Run(0.2f);
+		effects.ComboAnimation(0f, 2);
+		app.Run(2);
+		Assert.False(Play.Find("EffectParent/ComboText/ComboElectroEffect").renderer.enabled);
+		Assert.False(Play.Find("EffectParent/ComboText2/ComboElectroEffect").renderer.enabled);
 	}
 
 	[Fact]

@@ -140,8 +140,8 @@ public class SabaoParentClass : MonoBehaviour {
 		if (this.hp <= 0) {
 			if ( !this.dead_flg ){
 				this.dead_flg = true;
-				this.hp = 0;
 			}
+			this.hp = 0;
 		}
 		this.gauge_length = GetGaugeLength();
 		

@@ -297,40 +297,41 @@ public class EffectParentClass : MonoBehaviour {
 		}else{
 			combo_text_num = 1;
 		}
-		combo_num_sprite[combo_text_num].sprite = combo_num_holder[combo_num];
+		int text_num = combo_text_num;
+		combo_num_sprite[text_num].sprite = combo_num_holder[combo_num];
 		
 		//非表示
 		for(int i = 0; i < 6; i++){
-			combo_objs[combo_text_num, i].renderer.enabled=false;
+			combo_objs[text_num, i].renderer.enabled=false;
 		}
 
 		//電撃は上に重なっている表示スクリーンから透過度を変更しながら、操作する
 		//操作する対象(電撃のアルファ値を上げ、上に重なっている表示スクリーンを透過度を0%にする）
-		iTween.FadeTo(combo_electro[combo_text_num].transform.parent.gameObject, iTween.Hash("alpha", 1, "time", 0));
-		combo_electro[combo_text_num].renderer.enabled = true;
+		iTween.FadeTo(combo_electro[text_num].transform.parent.gameObject, iTween.Hash("alpha", 1, "time", 0));
+		combo_electro[text_num].renderer.enabled = true;
 
 		//StartCoroutineにすることで、並行処理になる
 		for(int i = 0; i < 6; i++){
 			yield return new WaitForSeconds(0.1f);
 			//自身の描画をオン
-			combo_objs[combo_text_num, i].renderer.enabled=true;
+			combo_objs[text_num, i].renderer.enabled=true;
 
 			//最後のみ文字を移動させない
 			if(i == 5){
 				//スケールの初期化
-				combo_objs[combo_text_num, i].transform.localScale = Vector3.one;
+				combo_objs[text_num, i].transform.localScale = Vector3.one;
 				//サイズの操作
-				iTween.ScaleFrom(combo_objs[combo_text_num, i], iTween.Hash("x", 4.5f, "y", 4.5f, "time", 0.2f, "easetype", iTween.EaseType.easeOutBack));
+				iTween.ScaleFrom(combo_objs[text_num, i], iTween.Hash("x", 4.5f, "y", 4.5f, "time", 0.2f, "easetype", iTween.EaseType.easeOutBack));
 				//透過度のみ操作するので、PARENT直下のSprite画像に限り透過度を０にする
-				iTween.FadeTo (combo_objs[combo_text_num, i].transform.parent.gameObject, iTween.Hash ("alpha", 0, "time", 0.15f, "delay", 0.5f, 
+				iTween.FadeTo (combo_objs[text_num, i].transform.parent.gameObject, iTween.Hash ("alpha", 0, "time", 0.15f, "delay", 0.5f, 
 				                                           "easetype",  iTween.EaseType.linear,
-				                                           "oncomplete", "OnCompleteComboTween", "oncompleteparams", combo_text_num,
+				                                           "oncomplete", "OnCompleteComboTween", "oncompleteparams", text_num,
 				                                           "oncompletetarget", gameObject));
 			}else{
 				//スケールの初期化
-				combo_objs[combo_text_num, i].transform.localScale = Vector3.one;
+				combo_objs[text_num, i].transform.localScale = Vector3.one;
 				//サイズの操作
-				iTween.ScaleFrom(combo_objs[combo_text_num, i], iTween.Hash("x", 4.5f, "y", 4.5f, "time", 0.2f, "easetype", iTween.EaseType.easeOutBack));
+				iTween.ScaleFrom(combo_objs[text_num, i], iTween.Hash("x", 4.5f, "y", 4.5f, "time", 0.2f, "easetype", iTween.EaseType.easeOutBack));
 			}
 		}
 	}
