@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7–11: perfect, clear and next battle, game over and continue, retire, resume.</summary>
+/// <summary>Perfect, clear and next battle, game over and continue, retire, resume.</summary>
 public class EndTests
 {
 	static string Action(App app) { return (string)JsonMapper.ToObject(app.posts.Last())["battle"]["action_type"]; }

@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 12, the colosseum event, and job 16, the home scene's sounds.</summary>
+/// <summary>The colosseum event, and the home scene's sounds.</summary>
 public class EventTests
 {
 	static void Colosseum(JsonData d)

@@ -2,7 +2,7 @@ using System.Linq;
 using LitJson;
 using Xunit;
 
-/// <summary>The rules the battle jobs rest on, run through Controller on a small battle.</summary>
+/// <summary>The battle rules, run through Controller on a small battle.</summary>
 public class RuleTests
 {
 	[Fact]

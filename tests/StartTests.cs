@@ -3,7 +3,7 @@ using Example;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 and 13: starting a battle from the server's data, and network trouble.</summary>
+/// <summary>Starting a battle from the server's data, and network trouble.</summary>
 public class StartTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2–6: HIGH/LOW, FOLD, targeting, skills and the shuffle, played from the example.</summary>
+/// <summary>HIGH/LOW, FOLD, targeting, skills and the shuffle, played from the example.</summary>
 public class TurnTests
 {
 	static void Colour(JsonData d, string colour)

@@ -3,7 +3,7 @@ using Example;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 and 15, the tutorials (level 1), played as example/data/tutorial1.txt and tutorial2.txt play them.</summary>
+/// <summary>The tutorials (level 1), played as example/data/tutorial1.txt and tutorial2.txt play them.</summary>
 public class TutorialTests
 {
 	static void Gestures(App app, params string[] lines)
