@@ -128,15 +128,15 @@ public class Controller : MonoBehaviour {
     }
 
     // 単体の攻撃参加
-	public static int[] ASearch( string cureent_color ) {
+	public static int[] ASearch( string current_color ) {
 
         int[] attackTable = new int[ JsonBattleData.teamLength ];
 
         int index = 0;
 
-        if( cureent_color != "pink" ) {
+        if( current_color != "pink" ) {
             for( int i = 1 ; i <= attackTable.Length ; i++ ) {
-                if( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "attribute_color" ] == cureent_color
+                if( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "attribute_color" ] == current_color
                 ||  ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "attribute_color" ] == "purple" ) {
                     attackTable[ index ] = i;
                     index++;
@@ -172,15 +172,15 @@ public class Controller : MonoBehaviour {
 
         int atkPt = 0;
         int baseAtkPt = 0;
-        int redMedal = -1;
+        int liveEnemyCount = -1;
 
         int getMedal = 0;
         bool redMedalEffect = false;
 
         if( Controller.IsEnemyDead( E_LOCKON ) ) {
-            redMedal = Controller.CountLiveEnemy();
+            liveEnemyCount = Controller.CountLiveEnemy();
             
-            if( redMedal != 0 ) {
+            if( liveEnemyCount != 0 ) {
                 int[ ] searchLiveEnemy = Controller.LiveEnemyIndex();//生きている敵の索引
                 E_LOCKON = searchLiveEnemy[ 0 ];
                 GameController.enemy_lock_on = searchLiveEnemy[ 0 ];
@@ -212,9 +212,9 @@ public class Controller : MonoBehaviour {
             aParam.isDead[ i ] =  0;
             
             if( Controller.IsEnemyDead( E_LOCKON ) ) {
-                redMedal = Controller.CountLiveEnemy();
+                liveEnemyCount = Controller.CountLiveEnemy();
                 
-                if( redMedal != 0 ) {
+                if( liveEnemyCount != 0 ) {
                     aParam.isDead[ i ] =  1;
                     getMedal = ( int )JsonBattleData.json_data[ "battle" ][ "money" ];
                     
@@ -348,9 +348,9 @@ public class Controller : MonoBehaviour {
             aParam.isDead[ 0 ] =  0;
             
             if( Controller.IsEnemyDead( E_LOCKON ) ) {
-                int redMedal = Controller.CountLiveEnemy();
+                int liveEnemyCount = Controller.CountLiveEnemy();
                 
-                if( redMedal != 0 ) {
+                if( liveEnemyCount != 0 ) {
                     aParam.isDead[ 0 ] =  1;
                     
                     getMedal = ( int )JsonBattleData.json_data[ "battle" ][ "money" ];
@@ -403,9 +403,9 @@ public class Controller : MonoBehaviour {
                 aParam.isDead[ j ] =  0;
                 
                 if( Controller.IsEnemyDead( searchLiveEnemy[ j ] ) ) {
-                    int redMedal = Controller.CountLiveEnemy();
+                    int liveEnemyCount = Controller.CountLiveEnemy();
                     
-                    if( redMedal > 0 ) {
+                    if( liveEnemyCount > 0 ) {
                         aParam.isDead[ j ] =  1;
                         getMedal = ( int )JsonBattleData.json_data[ "battle" ][ "money" ];
                         
@@ -626,10 +626,10 @@ public class Controller : MonoBehaviour {
         
         
         aParam.target = LiveEnemyIndex() ;
-        int boogra = 0 ;
+        int index = 0 ;
         foreach( int i in aParam.target ) {
-            aParam.target[ boogra ] =  i - 1 ;
-            boogra ++ ;
+            aParam.target[ index ] =  i - 1 ;
+            index ++ ;
         }
         
         int heal = ( int )UnityEngine.Mathf.FloorToInt( ( float )( ComboHealPt( combo ) / searchLiveEnemy.Length ) );

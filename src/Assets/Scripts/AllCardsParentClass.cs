@@ -13,15 +13,15 @@ public class AllCardsParentClass : MonoBehaviour {
   private SpriteRenderer next_card_number_lower;
 
   // 初期化
-  public void Init ( int currenteNum ) {
+  public void Init ( int currentNum ) {
     // GameControllerオブジェクト
     this.gc_obj = GameObject.Find( "GameController" );
     // カードを生成
-    this.MakeCards( currenteNum );
+    this.MakeCards( currentNum );
   }
 
   // カードを生成
-  public void MakeCards( int currenteNum ) {
+  public void MakeCards( int currentNum ) {
     // AllCardsParentのオブジェクトを移動
     this.transform.position = new Vector3 ( 0, 0, 0 );
 
@@ -38,7 +38,7 @@ public class AllCardsParentClass : MonoBehaviour {
     GameObject card_pref = Resources.Load<GameObject>( "Prefab/CardPrefab" );
 
     // カードの枚数だけ生成する
-    for (var num = currenteNum; num <= MAX_NUMBER; num++) {
+    for (var num = currentNum; num <= MAX_NUMBER; num++) {
       // プレハブを生成
       GameObject card = Instantiate( card_pref ) as GameObject;
 

@@ -246,7 +246,7 @@ public class EffectParentClass : MonoBehaviour {
 	}
 
 	//main.csからアニメーション終了タイミングで呼ばれる
-	public void StopiTweenAffterDestroy () {
+	public void StopiTweenAfterDestroy () {
 		//アニメーションしているオブジェクトを停止・その後削除
 		iTween.Stop(win);
 		iTween.Stop(lose);
@@ -381,7 +381,7 @@ public class EffectParentClass : MonoBehaviour {
 	}
 
 	//main.csからダメージ演出用
-	public void ScratchAnimationFromGcObj (GameObject coller, float turn_up_time) {
+	public void ScratchAnimationFromGcObj (GameObject caller, float turn_up_time) {
 		scratch.renderer.enabled = false;
 		scratch.transform.position = scratch_pos;
 		iTween.MoveTo(scratch, iTween.Hash("x", -7, "y", -6, "time", 0.2f, 

@@ -46,7 +46,7 @@ public class EnemyParameter : MonoBehaviour {
 		//HPが０以下だったら、そもそも生成しない（消滅）
 		if(hp <= 0){
 			for(int i = 2; i <= 4; i++){
-				gauge = transform.Find(EnemyParentClass.destoryList[i]).gameObject;
+				gauge = transform.Find(EnemyParentClass.destroyList[i]).gameObject;
 				gauge.GetComponent<SpriteRenderer>().enabled = false;
 			}
 			dead_flg = true;
@@ -125,8 +125,8 @@ public class EnemyParameter : MonoBehaviour {
 	}
 	
 	public float GetGaugeLength () {
-		float percantage     = (float)hp / (float)max_hp;
-		float target_percent = max_gauge_length * percantage;
+		float percentage     = (float)hp / (float)max_hp;
+		float target_percent = max_gauge_length * percentage;
 		return target_percent;
 	}
 	
@@ -197,8 +197,8 @@ public class EnemyParameter : MonoBehaviour {
 	}
 
 	public void IsDeadAnimation () {
-		for(int idx = 0; idx < EnemyParentClass.destoryList.Length; idx++){
-			GameObject tweenObj = transform.Find(EnemyParentClass.destoryList[idx]).gameObject;
+		for(int idx = 0; idx < EnemyParentClass.destroyList.Length; idx++){
+			GameObject tweenObj = transform.Find(EnemyParentClass.destroyList[idx]).gameObject;
 			if(tweenObj != null){
 				TweenColorTo(tweenObj);
 			}
@@ -211,12 +211,12 @@ public class EnemyParameter : MonoBehaviour {
 
 	// Perfectだと演出が早いのでこっちも。
 	public void IsDeadAnimationForPerfect () {
-		for(int idx = 0; idx < EnemyParentClass.destoryList.Length; idx++){
+		for(int idx = 0; idx < EnemyParentClass.destroyList.Length; idx++){
 			if(idx == 6 && !is_boss){
 				return;
 			}
 			
-			GameObject tweenObj = transform.Find(EnemyParentClass.destoryList[idx]).gameObject;
+			GameObject tweenObj = transform.Find(EnemyParentClass.destroyList[idx]).gameObject;
 			if(tweenObj != null){
 				iTween.ColorTo(tweenObj, iTween.Hash("a", 0f, "time", 0.15f, "easetype", iTween.EaseType.easeInQuart));
 			}

@@ -239,7 +239,7 @@ public class FooterParentClass : MonoBehaviour {
 		return arrow_flg;
 	}
 
-	public void MoveAllow(int select) {
+	public void MoveArrow(int select) {
 		GameObject arrow;
 		if(!GetArrowFlag()) {
 			arrow = transform.Find("ArrowDown").gameObject;
@@ -287,14 +287,14 @@ public class FooterParentClass : MonoBehaviour {
 		iTween.ScaleTo(arrow, iTween.Hash (
 					"x", 1.0f,
 					"time", 0.81f,
-					"oncomplete", "MoveAllow",
+					"oncomplete", "MoveArrow",
 					"oncompleteparams", select,
 					"oncompletetarget", gameObject
 			));
 	}
 
 	private void DoArrowLoop(int select){
-		MoveAllow(select);
+		MoveArrow(select);
 	}
 
 	public void BackGroundRedAnimation() {

@@ -254,7 +254,7 @@ public class GameController : MonoBehaviour
 						}
 					}
 
-					if(event_manager.IsCollosseum && !sp_effect_manager.hasEffectOf(EffectConvert.MAGIC)){		
+					if(event_manager.IsColosseum && !sp_effect_manager.hasEffectOf(EffectConvert.MAGIC)){		
 						if(json_character_effect_list.Count > 0){
 							sp_effect_manager.SetMagicianSkill(0);
 						}
@@ -299,14 +299,14 @@ public class GameController : MonoBehaviour
 					//FOLD END CHECK
 					//CONTINUE CLEAR
 					if((string)JsonBattleData.json_data["battle"]["action_type"] == CommonUtilities.CONTINUE_POS ||
-						(string)JsonBattleData.json_data["battle"]["action_type"] == CommonUtilities.SEVE_POS){
+						(string)JsonBattleData.json_data["battle"]["action_type"] == CommonUtilities.SAVE_POS){
 						//foldFLG up flg
 						foldFlag = NativePlugin.instance.fold_flag;
 						//continueAfterFlag up flg
 						Controller.isContinueAfter = NativePlugin.instance.continue_after_flag;
 					}else{
-						SeveFoldData(false);
-						SeveIsContinueAfterData(false);
+						SaveFoldData(false);
+						SaveIsContinueAfterData(false);
 					}
 					
 					GameNowLoadingTimeOut(true);
@@ -559,7 +559,7 @@ public class GameController : MonoBehaviour
 				//入力が入ったら戦闘終了
 				if(Input.touchCount > 0 && game_end_anime_flg  && !gameEndFlag){
 					Destroy(GameObject.Find("TouchText"));
-					LodingNowScene();
+					LoadingNowScene();
 
 					next_step = STEP.GAMECLEAR_WAIT;
 				}
@@ -575,7 +575,7 @@ public class GameController : MonoBehaviour
 
 					game_end_anime_flg = false;
 					sabao_parent.SetSabaoClearOrNot(false);
-					effect_parent.StopiTweenAffterDestroy();
+					effect_parent.StopiTweenAfterDestroy();
 
 					iTween.Stop();
 					
@@ -595,7 +595,7 @@ public class GameController : MonoBehaviour
 				
 			case STEP.GAMEOVER:
 				if(!save_post_flag){
-					SaveJsonData(CommonUtilities.SEVE_POS,0);
+					SaveJsonData(CommonUtilities.SAVE_POS,0);
 					save_post_flag = false;
 				}
 				effect_parent.GameOverMove(1.0f, audio_ctrl);
@@ -1069,10 +1069,9 @@ public class GameController : MonoBehaviour
 						
 						int liveEnemy = Controller.CountLiveEnemy();
 						
-						int nCgivePowerCtrl =-1;
-						nCgivePowerCtrl = Controller.SklKindChk(num);
+						int skill_kind = Controller.SklKindChk(num);
 						
-						if(nCgivePowerCtrl == 1){
+						if(skill_kind == 1){
 							Constants.Log("SKILL_ON!");
 							//retrun
 							anim_param = Controller.SklTSearch(num, liveEnemy, enemy_lock_on);
@@ -1113,9 +1112,9 @@ public class GameController : MonoBehaviour
 						if((int)JsonBattleData.json_data["battle"]["is_continue_possible"] == 1){
 							Constants.Log("continue_End : " + JsonBattleData.json_data["battle"]["money_item_count"]);
 							modal_parent.ClearSmallModal();
-							LodingNowScene();
+							LoadingNowScene();
 							Controller.isContinueAfter = true;
-							SeveIsContinueAfterData(Controller.isContinueAfter);
+							SaveIsContinueAfterData(Controller.isContinueAfter);
 							SaveJsonData(CommonUtilities.CONTINUE_POS, 0);//CONTINUE saved
 							JsonBattleData.continueFlag = true;
 							next_step = STEP.GAMEOVER_SET_MODAL;
@@ -1173,7 +1172,7 @@ public class GameController : MonoBehaviour
 				if(!foldFlag){
 					Constants.Log("FOLD");
 					foldFlag = true;
-					SeveFoldData(foldFlag);
+					SaveFoldData(foldFlag);
 					combo = 0;
 					JsonBattleData.json_data["battle"]["combo"] = combo;
 
@@ -1284,12 +1283,12 @@ public class GameController : MonoBehaviour
 							}
 						}
 						
-						if(event_manager.IsCollosseum
+						if(event_manager.IsColosseum
 							&& sp_effect_manager.hasEffectOf(EffectConvert.MAGIC) && sp_effect_manager.GetEffect((int)EffectConvert.MAGIC) > 0
 							&& combo + 1 == currentNumber
 							&& combo >= sp_effect_manager.MagicStartComboPoint){
 							
-							sp_effect_manager.StartMagicianAnimatin();
+							sp_effect_manager.StartMagicianAnimation();
 							
 							currentNumber++;
 							JsonBattleData.json_data["battle"]["current_number"] = currentNumber;
@@ -1344,7 +1343,7 @@ public class GameController : MonoBehaviour
 				}else{
 					//show alert
 					footer_parent.SetArrowFlag(true);
-					footer_parent.MoveAllow(select);
+					footer_parent.MoveArrow(select);
 					PlaySE(AudioController.SE.SUGGEST);
 				}
 				break;
@@ -1408,7 +1407,7 @@ public class GameController : MonoBehaviour
 		SaveJsonData(CommonUtilities.SHUFFLE_POS, 0);
 		
 		//Testrun protection Loading animation
-		LodingNowScene();
+		LoadingNowScene();
 		
 		step = STEP.SHUFFLE_END;
 	}
@@ -1646,7 +1645,7 @@ public class GameController : MonoBehaviour
 	//PlayLoseVoice
 	public void PlayLoseVoiceSE()
 	{
-		audio_ctrl.PlayLoseVoiseSE();
+		audio_ctrl.PlayLoseVoiceSE();
 	}
 	
 	//BlackFadeOut
@@ -1711,15 +1710,15 @@ public class GameController : MonoBehaviour
 		
 	}
 	
-	//SeveFoldData StringをBoolに変えします.
-	private void SeveFoldData(bool save_flag){
+	//SaveFoldData StringをBoolに変えします.
+	private void SaveFoldData(bool save_flag){
 		if(save_flag && (string)JsonBattleData.json_data["battle"]["action_type"] != CommonUtilities.CONTINUE_POS){
 			NativePlugin.FoldSaveLocalData("true");
 		}else{
 			NativePlugin.FoldSaveLocalData("false");
 		}
 	}
-	private void SeveIsContinueAfterData(bool save_flag){
+	private void SaveIsContinueAfterData(bool save_flag){
 		if(save_flag){
 			NativePlugin.ContinueAfterSaveLocalData("true");
 		}else{
@@ -1733,8 +1732,8 @@ public class GameController : MonoBehaviour
 			WebViewController.WebViewOnLoadNextPageURL();
 		}
 		
-		SeveFoldData(false);
-		SeveIsContinueAfterData(false);
+		SaveFoldData(false);
+		SaveIsContinueAfterData(false);
 		
 		Camera.main.enabled = false;
 		NativePlugin.instance.battle_action = action;
@@ -1747,7 +1746,7 @@ public class GameController : MonoBehaviour
 	/// <summary>
 	///PlayNowScene
 	/// </summary>
-	private void LodingNowScene(){
+	private void LoadingNowScene(){
 
 		GameObject loading = Instantiate(Resources.Load("Prefab/AnimationPrefab/LoadingPrefab"))as GameObject;
 		loading.name = "Loading";

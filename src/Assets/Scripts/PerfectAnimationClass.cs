@@ -116,13 +116,13 @@ public class PerfectAnimationClass : MonoBehaviour
 			transform.Find("ThunderEffect").renderer.enabled = true;
 			transform.Find("Housha").renderer.enabled = true;
 			
-			SpriteRenderer numqq = transform.Find("PerfectNumber").GetComponent<SpriteRenderer>();
-			numqq.material.color = new Color(1,1,1,0);
-			numqq.enabled = true;
+			SpriteRenderer perfect_number = transform.Find("PerfectNumber").GetComponent<SpriteRenderer>();
+			perfect_number.material.color = new Color(1,1,1,0);
+			perfect_number.enabled = true;
 			
 			//色変化
-			iTween.ColorTo(numqq.gameObject,iTween.Hash("a",0.6f, "time",3f,"easetype", iTween.EaseType.linear));
-			iTween.ScaleTo(numqq.gameObject,iTween.Hash("x",2.5f,"y",2.5f,"z",2.5f,"time",4f,"easetype",iTween.EaseType.linear));
+			iTween.ColorTo(perfect_number.gameObject,iTween.Hash("a",0.6f, "time",3f,"easetype", iTween.EaseType.linear));
+			iTween.ScaleTo(perfect_number.gameObject,iTween.Hash("x",2.5f,"y",2.5f,"z",2.5f,"time",4f,"easetype",iTween.EaseType.linear));
 			
 			iTween.MoveTo(p_text,iTween.Hash("z",1,"time",1f, "easetype",iTween.EaseType.easeOutElastic, "oncomplete","onCompleteTween", "oncompleteparams",PR_TEXT_END,"oncompletetarget",gameObject));
 			//ルビーの座標移動

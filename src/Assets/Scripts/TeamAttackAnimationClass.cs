@@ -37,7 +37,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
 	private float timer = 0.0f;	// タイマー
 	private AnimationController anime_ctrl;
 	private GameObject hit_loaded;
-	private GameObject rebirth_loded;
+	private GameObject rebirth_loaded;
 	private GameObject ball_hit_loaded;
 	
 	// 初期化
@@ -56,7 +56,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
         this.back_end_flg = false;
         anime_ctrl = transform.parent.GetComponent<AnimationController>();
         hit_loaded = (GameObject)Resources.Load("Prefab/EffectPrefab/HitPrefab");
-        rebirth_loded = (GameObject)Resources.Load("Prefab/Sabao/SabaoRebirth");
+        rebirth_loaded = (GameObject)Resources.Load("Prefab/Sabao/SabaoRebirth");
 
         timer = Constants.turn_up_time - this.animation_info.skipTime;
         if (timer < 0)
@@ -204,14 +204,14 @@ public class TeamAttackAnimationClass : MonoBehaviour {
 		Vector3 start = Constants.SABAO_POSITION[sabao_id- 1];
 		ball.transform.position = start;
 		///////////////////////////////////
-		Vector3 eend = enemy_pos;//敵の座標
+		Vector3 end = enemy_pos;//敵の座標
 		//変数を作る
-		float point_x = Random.Range(start.x, eend.x); //始点の座標からランダムにどれだけ進むかを決める
+		float point_x = Random.Range(start.x, end.x); //始点の座標からランダムにどれだけ進むかを決める
 		float point_y = Random.Range(1f, 2f); //真ん中の中継地点となる場所を作る
-		Vector3 point3 = new Vector3(point_x, eend.y + point_y, -0.75f) ;//subaoのz座標より1つ引くことで手前に持ってきます。
+		Vector3 point3 = new Vector3(point_x, end.y + point_y, -0.75f) ;//subaoのz座標より1つ引くことで手前に持ってきます。
 
 		//配列で通過ポイントと終点をを作る
-		Vector3[] array = {point3, eend} ;
+		Vector3[] array = {point3, end} ;
 		iTween.MoveTo(ball, iTween.Hash("path", array, "time", ATTACK_EFFECT_TIME/speed, "easetype", iTween.EaseType.easeOutSine,
 			                                "oncomplete", "DestroyAttackEffect", "oncompleteparams", ball, "oncompletetarget", gameObject));
 	}
@@ -244,17 +244,17 @@ public class TeamAttackAnimationClass : MonoBehaviour {
 		ball.transform.position = pos;
 
 		//戻る場所の座標///////////
-		Vector3 eend = Constants.SABAO_POSITION[sabao_id-1];
+		Vector3 end = Constants.SABAO_POSITION[sabao_id-1];
 		Vector3 start = new Vector3(0,-1.2f,0);
 		//変数を作る/////////////////
 		//配列で通過ポイントと終点をを作る
-		Vector3[] array = {start, eend} ;
+		Vector3[] array = {start, end} ;
 		iTween.MoveTo(ball, iTween.Hash("path", array, "time", 0.3f/speed, "easetype", iTween.EaseType.linear,//戻る
 			                                "oncomplete", "DestroyBackEffect", "oncompleteparams", ball, "oncompletetarget", gameObject));
 	}
 
 	public void MakeBackSabaoAnimation(int sabao_id) {
-		GameObject rev = Instantiate(rebirth_loded) as GameObject;
+		GameObject rev = Instantiate(rebirth_loaded) as GameObject;
 		rev.transform.position = sabao_parent.GetSabaoPosition(sabao_id);
 		rev.transform.position += new Vector3(0, -0.18f, 0);	// 復活位置調整
 		rev.renderer.sortingOrder += (sabao_id - 1) * 4;	// 浮き出ている↔沈んでいるの見え方調整

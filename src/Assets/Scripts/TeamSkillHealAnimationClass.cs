@@ -26,7 +26,7 @@ public class TeamSkillHealAnimationClass : MonoBehaviour {
 	private bool burst_flg = false;		// 転身完了フラグ
 	private bool attack_end_flg = false;	// 攻撃完了フラグ
 	private bool back_end_flg = false;		// 戻り完了フラグ
-	private GameObject rebirth_loded;
+	private GameObject rebirth_loaded;
     // 初期化
     public void Init(AnimationParameter animation_info, SabaoParentClass sabao_parent, EffectParentClass effect_parent, float speed) {
         this.animation_info = animation_info;
@@ -37,7 +37,7 @@ public class TeamSkillHealAnimationClass : MonoBehaviour {
         this.attack_end_flg = false;
         this.back_end_flg = false;
         anime_ctrl = transform.parent.GetComponent<AnimationController>();
-        rebirth_loded = (GameObject)Resources.Load("Prefab/Sabao/SabaoRebirth");
+        rebirth_loaded = (GameObject)Resources.Load("Prefab/Sabao/SabaoRebirth");
 
         next_step = STEP.BURST;//初期か次へ
     }
@@ -86,7 +86,7 @@ public class TeamSkillHealAnimationClass : MonoBehaviour {
 
 	// 玉の戻る演出生成
 	public void MakeBackSabaoAnimation(int sabao_id) {
-		GameObject reb = Instantiate(rebirth_loded) as GameObject;
+		GameObject reb = Instantiate(rebirth_loaded) as GameObject;
 		reb.transform.position = sabao_parent.GetSabaoPosition(sabao_id);
 		reb.transform.position += new Vector3(0, -0.15f, 0);	// 復活位置調整
 		reb.renderer.sortingOrder += (sabao_id - 1) * 4;	// 浮き出ている↔沈んでいるの見え方調整

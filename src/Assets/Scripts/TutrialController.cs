@@ -247,7 +247,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         SetTimer(3f);
 
                         //以下チュートリアル前処理
@@ -271,7 +271,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         SetTimer(0.3f);
                         next_step = STEP.TUTRIAL_POP3;
                     }
@@ -292,7 +292,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP4;
                     }
                     break;
@@ -311,7 +311,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP5;
                     }
                     break;
@@ -332,7 +332,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP6;
                         iTween.Init(sabao_arrows);
                     }
@@ -359,7 +359,7 @@ public class TutrialController : MonoBehaviour
                     {
                         GameObject.Find("Card1/CardFront").AddComponent<BoxCollider2D>();
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP7;
                     }
                     break;
@@ -378,7 +378,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP8;
                     }
                     break;
@@ -423,7 +423,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP11;
                     }
                     break;
@@ -441,14 +441,14 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         money = (int)JsonBattleData.json_data["battle"]["money"];
                         damage_a = Controller.ASearch((string)JsonBattleData.json_data["card"]["card_attribute"][currentNumber - 1]);
                         for (int i = 0; i < damage_a.Length; i++)
                         {
                             int[] damage_a1 = { damage_a[i] };
                             AnimationParameter ap = Controller.TSearch(damage_a1, combo, enemy_lock_on);//current_numberは攻撃直前のカード番号
-                            ControllerAffterMethod(ap);
+                            ControllerAfterMethod(ap);
                             ap.attackOrder = i + 1;
                             ap.allAttackCount = damage_a.Length;
                             ap.queueNum = animation_ctrl.GetQueueCount();
@@ -475,7 +475,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP13;
                     }
                     break;
@@ -494,7 +494,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP14;
                     }
                     break;
@@ -543,7 +543,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP17;
                     }
                     break;
@@ -562,7 +562,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP18;
                     }
                     break;
@@ -578,7 +578,7 @@ public class TutrialController : MonoBehaviour
                     {
                         int[] damage_a1 = { damage_a[i] };
                         AnimationParameter ap = Controller.TSearch(damage_a1, combo, enemy_lock_on);//current_numberは攻撃直前のカード番号
-                        ControllerAffterMethod(ap);
+                        ControllerAfterMethod(ap);
                         ap.attackOrder = i + 1;
                         ap.allAttackCount = damage_a.Length;
                         ap.queueNum = animation_ctrl.GetQueueCount();
@@ -619,7 +619,7 @@ public class TutrialController : MonoBehaviour
                     {
                         int[] damage_a1 = { damage_a[i] };
                         AnimationParameter ap = Controller.TSearch(damage_a1, combo, enemy_lock_on);//current_numberは攻撃直前のカード番号
-                        ControllerAffterMethod(ap);
+                        ControllerAfterMethod(ap);
                         ap.attackOrder = i + 1;
                         ap.allAttackCount = damage_a.Length;
                         ap.queueNum = animation_ctrl.GetQueueCount();
@@ -642,12 +642,12 @@ public class TutrialController : MonoBehaviour
                         tutorial_stage_end = true;
                         game_end_anime_flg = false;
                         Destroy(GameObject.Find(TOUCH_TEXT_NAME));
-                        effect_parent.StopiTweenAffterDestroy();
+                        effect_parent.StopiTweenAfterDestroy();
                         iTween.Stop();
-                        string[] destory_objects = { "EnemyParent", "AllCardsParent", "EffectParent" };
-                        for (int i = 0; i < destory_objects.Length; i++)
+                        string[] destroy_objects = { "EnemyParent", "AllCardsParent", "EffectParent" };
+                        for (int i = 0; i < destroy_objects.Length; i++)
                         {
-                            Destroy(GameObject.Find(destory_objects[i]).gameObject);//バトル終了なのでDestroy
+                            Destroy(GameObject.Find(destroy_objects[i]).gameObject);//バトル終了なのでDestroy
                         }
                         JsonBattleData.background = null;
                         WebViewController.WebViewOnLoadNextPageURL();//継続用の
@@ -795,7 +795,7 @@ public class TutrialController : MonoBehaviour
                                     AnimationParameter ap = Controller.SklTSearch(skill_kind, alive, enemy_lock_on);//スキル発動
                                     ap.status = 4;
                                     animation_ctrl.EnqueueAnimation(ap);
-                                    ControllerAffterMethod(ap);//コントローラ通過後処理
+                                    ControllerAfterMethod(ap);//コントローラ通過後処理
                                 }
                                 //サバオとモーダルを処理
                                 sabao_parent.SkillAttackEnd(skill_kind);
@@ -822,7 +822,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         next_step = STEP.TUTRIAL_POP7;
                     }
                     break;
@@ -844,7 +844,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         a_pop.renderer.enabled = false;
                         next_step = STEP.TUTRIAL_POP8;
                     }
@@ -870,7 +870,7 @@ public class TutrialController : MonoBehaviour
                     if (IsShowedTouchText() && IsTouchBeginning())
                     {
                         HidePopUp();
-                        DestoryTouchText();
+                        DestroyTouchText();
                         a_pop.renderer.enabled = false;
                         next_step = STEP.GAMECLEAR;
                         SetOneSecondTimer();
@@ -890,12 +890,12 @@ public class TutrialController : MonoBehaviour
                         tutorial_stage_end = true;
                         game_end_anime_flg = false;
                         Destroy(GameObject.Find(TOUCH_TEXT_NAME));
-                        effect_parent.StopiTweenAffterDestroy();
+                        effect_parent.StopiTweenAfterDestroy();
                         iTween.Stop();
-                        string[] destory_objects = { "EnemyParent", "AllCardsParent", "EffectParent" };
-                        for (int i = 0; i < destory_objects.Length; i++)
+                        string[] destroy_objects = { "EnemyParent", "AllCardsParent", "EffectParent" };
+                        for (int i = 0; i < destroy_objects.Length; i++)
                         {
-                            Destroy(GameObject.Find(destory_objects[i]).gameObject);//バトル終了なのでDestroy
+                            Destroy(GameObject.Find(destroy_objects[i]).gameObject);//バトル終了なのでDestroy
                         }
                         JsonBattleData.background = null;
                         WebViewController.WebViewOnLoadNextPageURL();//継続用の
@@ -1040,7 +1040,7 @@ public class TutrialController : MonoBehaviour
     /*
      * コントローラーが走った後の処理
      */
-    private void ControllerAffterMethod(AnimationParameter aniPara)
+    private void ControllerAfterMethod(AnimationParameter aniPara)
     {
         SkillCntCht();
         //クリア判定
@@ -1293,7 +1293,7 @@ public class TutrialController : MonoBehaviour
         }
     }
 
-    private void DestoryTouchText()
+    private void DestroyTouchText()
     {
         is_showed_touch_text = false;
         Destroy(GameObject.Find(TOUCH_TEXT_NAME));

@@ -32,8 +32,8 @@ public class AnimationController : MonoBehaviour {
     private float skip_time;
 
     //==プレハブ参照変数==============================
-    GameObject   team_attack_animetion_obj;
-    GameObject   enemy_attack_animetion_obj;
+    GameObject   team_attack_animation_obj;
+    GameObject   enemy_attack_animation_obj;
     GameObject   team_skill_heal_animation_obj;
 
     GameObject   enemy_damage_text;
@@ -54,8 +54,8 @@ public class AnimationController : MonoBehaviour {
         skip_time = 0.0f;
 
         //プレハブ
-        team_attack_animetion_obj = Resources.Load<GameObject>("Prefab/AnimationPrefab/TeamAttackAnimation");
-        enemy_attack_animetion_obj = Resources.Load<GameObject>("Prefab/AnimationPrefab/EnemyAttackAnimation");
+        team_attack_animation_obj = Resources.Load<GameObject>("Prefab/AnimationPrefab/TeamAttackAnimation");
+        enemy_attack_animation_obj = Resources.Load<GameObject>("Prefab/AnimationPrefab/EnemyAttackAnimation");
         team_skill_heal_animation_obj = Resources.Load<GameObject>("Prefab/AnimationPrefab/TeamSkillHealAnimation");
         enemy_damage_text = Resources.Load<GameObject>("Prefab/EffectPrefab/EnemyDamageText");
     }
@@ -140,7 +140,7 @@ public class AnimationController : MonoBehaviour {
 
             case TEAM_ATTACK :
             {
-                GameObject t_attack_animation_obj = Instantiate(team_attack_animetion_obj) as GameObject;
+                GameObject t_attack_animation_obj = Instantiate(team_attack_animation_obj) as GameObject;
                 t_attack_animation_obj.transform.parent = transform;
                 t_attack_animation_obj.GetComponent<TeamAttackAnimationClass>().Init(animation_info, sabao_parent, enemy_parent, header_parent, footer_parent, effect_parent, anime_speed, enemy_damage_text);
             }
@@ -173,7 +173,7 @@ public class AnimationController : MonoBehaviour {
             case SKILL_ATTACK :
             {
 
-                GameObject t_attack_animation_obj = Instantiate(team_attack_animetion_obj) as GameObject;
+                GameObject t_attack_animation_obj = Instantiate(team_attack_animation_obj) as GameObject;
                 t_attack_animation_obj.transform.parent = transform;
                 t_attack_animation_obj.GetComponent<TeamAttackAnimationClass>().Init(animation_info, sabao_parent, enemy_parent, header_parent, footer_parent, effect_parent, anime_speed, enemy_damage_text);
             }

@@ -120,7 +120,7 @@ public class AudioController : MonoBehaviour {
     /// <summary>
     /// 失敗ボイスSE情報を引き受ける処理
     /// </summary>
-    public void PlayLoseVoiseSE() {
+    public void PlayLoseVoiceSE() {
 
         if (!is_se_on) {
             return;

@@ -20,7 +20,7 @@ public class HeaderParentClass : MonoBehaviour{
 	GameObject quest_mask;
 	GameObject warn_text;
 	// 子オブジェクトコンポーネント
-	ParticleSystem medal_partilce;
+	ParticleSystem medal_particle;
 	// FrameSprite
 	Sprite[] times_numbers;
 	// 数字FrameSprite
@@ -45,11 +45,11 @@ public class HeaderParentClass : MonoBehaviour{
 		warn_text = GameObject.Find("WarningImage").gameObject;
 
 		// 子オブジェクトコンポーネント初期化
-		medal_partilce = transform.Find("MedalParticle").particleSystem;
-		medal_partilce.renderer.sortingLayerName = "BackGroundLayer";
-		medal_partilce.renderer.sortingOrder = 2;
+		medal_particle = transform.Find("MedalParticle").particleSystem;
+		medal_particle.renderer.sortingLayerName = "BackGroundLayer";
+		medal_particle.renderer.sortingOrder = 2;
 		// Home座標設定
-		medal_p_home_pos = medal_partilce.transform.position;
+		medal_p_home_pos = medal_particle.transform.position;
 		stage_home_pos = quest_stage.transform.position;
 		tresure_home_pos = tresure.transform.position;
 
@@ -289,13 +289,13 @@ public class HeaderParentClass : MonoBehaviour{
 		
 		yield return new WaitForSeconds(delay);
 
-		medal_partilce.Play();
+		medal_particle.Play();
 		// 滑らかに動く動作を３点より定義
 		Vector3[] path = {medal_p_home_pos,
 						  new Vector3((medal_p_home_pos.x-0.2f),(medal_p_home_pos.y-0.3f),0),
 						  new Vector3((medal_p_home_pos.x+0.7f),(medal_p_home_pos.y-0.01f),0),
 						 };
-		iTween.MoveTo(medal_partilce.gameObject,iTween.Hash("path",path,"time",0.7f,"easetype",iTween.EaseType.easeOutCubic,"oncomplete","OnCompleteTween","oncompleteparams",MEDAL_PARTICLE_TWEEN,"oncompletetarget",gameObject));
+		iTween.MoveTo(medal_particle.gameObject,iTween.Hash("path",path,"time",0.7f,"easetype",iTween.EaseType.easeOutCubic,"oncomplete","OnCompleteTween","oncompleteparams",MEDAL_PARTICLE_TWEEN,"oncompletetarget",gameObject));
 	}
 
 	//================================================
@@ -383,8 +383,8 @@ public class HeaderParentClass : MonoBehaviour{
 			GameObject.Find("GameController").SendMessage("EndStartAnimeMessage");
 			break;
 		case MEDAL_PARTICLE_TWEEN:
-			medal_partilce.transform.position = medal_p_home_pos;
-			medal_partilce.Stop();
+			medal_particle.transform.position = medal_p_home_pos;
+			medal_particle.Stop();
 			break;
 		}
 	}

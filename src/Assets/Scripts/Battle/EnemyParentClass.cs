@@ -7,7 +7,7 @@ public class EnemyParentClass : MonoBehaviour {
     ParticleSystem heal_particle;
     public bool dropEndFlag;
     
-    public static string[] destoryList = new string[]
+    public static string[] destroyList = new string[]
     {
         "EnemyBody",
         "EnemyWhite",

@@ -183,7 +183,7 @@ public class EventManager : MonoBehaviour
 	ColosseumScore
 		score_info;
 
-	bool is_collosseum = false;
+	bool is_colosseum = false;
 
 	bool has_perfect = false;
 
@@ -215,9 +215,9 @@ public class EventManager : MonoBehaviour
 		}
 	}
 
-	public bool IsCollosseum {
+	public bool IsColosseum {
 		get {
-			return this.is_collosseum;
+			return this.is_colosseum;
 		}
 	}
 
@@ -236,7 +236,7 @@ public class EventManager : MonoBehaviour
 	public void SetColosseumParts ()
 	{
 		this.score_info = new ColosseumScore ();
-		this.is_collosseum = true;
+		this.is_colosseum = true;
 
 		GameObject event_score_board = Instantiate (Resources.Load ("Prefab/Event/EventColosseum/ColosseumScoreBoard")) as GameObject;
 		this.event_text = event_score_board.GetComponent<ColosseumScoreBoard> ();

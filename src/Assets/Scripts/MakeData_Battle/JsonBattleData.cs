@@ -314,7 +314,7 @@ public class JsonBattleData : MonoBehaviour {
 //---------------------------------------------------
 	// Update is called once per frame
 	void Update () {
-        if (NativePlugin.instance.battle_action == CommonUtilities.SEVE_POS && NativePlugin.instance.json_flag == true) {
+        if (NativePlugin.instance.battle_action == CommonUtilities.SAVE_POS && NativePlugin.instance.json_flag == true) {
 			CommonUtilities.Log("DataInit : " + json_data["csrf_test_name"]);
 			BattleDataInit();
 			LitJsonDataInit();

@@ -10,7 +10,7 @@ namespace Utilities {
 		public const string LOSE_POS = "lose";
 		public const string CANCEL_POS = "cancel";
 		public const string CONTINUE_POS = "continue";
-		public const string SEVE_POS = "save";
+		public const string SAVE_POS = "save";
 		public const string SHUFFLE_POS = "shuffle";
 
 		/// <summary>

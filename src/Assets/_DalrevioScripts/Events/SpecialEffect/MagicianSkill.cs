@@ -108,10 +108,10 @@ public class MagicianSkill : MonoBehaviour {
 
     void MagicianWink(){
         magician.GetComponent<SpriteRenderer>().sprite = magician_images[MAGICIAN_EYE_CLOSE];
-        iTween.ScaleTo(cut_in_glow, iTween.Hash("scale", Vector3.one, "time", 0.5f, "oncomplete","MaicianOpenEye", "oncompletetarget",this.gameObject));
+        iTween.ScaleTo(cut_in_glow, iTween.Hash("scale", Vector3.one, "time", 0.5f, "oncomplete","MagicianOpenEye", "oncompletetarget",this.gameObject));
     }
 
-    void MaicianOpenEye(){
+    void MagicianOpenEye(){
         magician.GetComponent<SpriteRenderer>().sprite = magician_images[MAGICIAN_EYE_OPEN];
     }
     void HideCutInObjects(){

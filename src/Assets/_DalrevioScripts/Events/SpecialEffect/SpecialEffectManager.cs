@@ -7,7 +7,7 @@ public class SpecialEffectManager : MonoBehaviour {
 
     public int MagicStartComboPoint { get; set; }
     public const int EFFECT_POINT_REVISING = 1;
-    public const int EFFECT_MAGICAIAN = 3;
+    public const int EFFECT_MAGICIAN = 3;
     struct EffectData{
         public double effect;
         public int effect_type;
@@ -46,7 +46,7 @@ public class SpecialEffectManager : MonoBehaviour {
     }
 
     public void SetMagicianSkill(){
-        if(hasEffectOf(EFFECT_MAGICAIAN)) SetMagicianSkill((int)GetEffect(EFFECT_MAGICAIAN));
+        if(hasEffectOf(EFFECT_MAGICIAN)) SetMagicianSkill((int)GetEffect(EFFECT_MAGICIAN));
     }
 
     public bool hasEffectOf(int effect_type){
@@ -87,9 +87,9 @@ public class SpecialEffectManager : MonoBehaviour {
         return magician.UsageCount;
     }
 
-    public void StartMagicianAnimatin(){
+    public void StartMagicianAnimation(){
         IsPlayingMagicianEffectAnime = true;
-        user_effect_data[GetEffectIndex(EFFECT_MAGICAIAN)].effect--;
+        user_effect_data[GetEffectIndex(EFFECT_MAGICIAN)].effect--;
         magician.StartAnimation();
     }
 
