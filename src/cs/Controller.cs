@@ -59,8 +59,8 @@ public class Controller : MonoBehaviour {
                 if( ( select == "HIGH" && num < ( int )JsonBattleData.json_data[ "card" ][ "card_number" ][ i ] )
                     || ( select == "LOW" && num > ( int )JsonBattleData.json_data[ "card" ][ "card_number" ][ i ] ) ) {
 
-                    JsonBattleData.json_data[ "card" ][ "card_number" ][ currentNum ] = ( JsonData )( numberOrderBackup[ i ] );
-                    JsonBattleData.json_data[ "card" ][ "card_number" ][ i ] = ( JsonData )( numberOrderBackup[ currentNum ] );
+                    JsonBattleData.json_data[ "card" ][ "card_number" ][ currentNum ] = numberOrderBackup[ i ];
+                    JsonBattleData.json_data[ "card" ][ "card_number" ][ i ] = numberOrderBackup[ currentNum ];
                     isContinueAfter = false;
 
                     return "WIN";
@@ -304,7 +304,7 @@ public class Controller : MonoBehaviour {
 
     public static AnimationParameter SklTSearch( int sabao, int eLive, int E_LOCKON ) {
         //AttackStackのリセット//
-        JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "card_select_count" ] = ( int )0;
+        JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "card_select_count" ] = 0;
 
         AnimationParameter aParam = new AnimationParameter( 1 );
         aParam.status = 4;
@@ -572,7 +572,7 @@ public class Controller : MonoBehaviour {
         aParam.status = 2;
         aParam.combo = combo;
         
-        int heal = (int)Mathf.FloorToInt( ( float )ComboHealPt( combo ) );
+        int heal = Mathf.FloorToInt( ( float )ComboHealPt( combo ) );
         
         //回復量の記録
         int tmpHeal = heal;
@@ -590,7 +590,7 @@ public class Controller : MonoBehaviour {
     }
     
     public static AnimationParameter SkillHealPt( int no ) {
-        JsonBattleData.json_data[ "team" ][ "character" ][ "" + no ][ "card_select_count" ] = ( int )0;
+        JsonBattleData.json_data[ "team" ][ "character" ][ "" + no ][ "card_select_count" ] = 0;
         
         AnimationParameter aParam = new AnimationParameter( 1 );
         aParam.status = 5;
@@ -632,7 +632,7 @@ public class Controller : MonoBehaviour {
             index ++ ;
         }
         
-        int heal = ( int )UnityEngine.Mathf.FloorToInt( ( float )( ComboHealPt( combo ) / searchLiveEnemy.Length ) );
+        int heal = UnityEngine.Mathf.FloorToInt( ( float )( ComboHealPt( combo ) / searchLiveEnemy.Length ) );
         for( int i = 0 ; i < searchLiveEnemy.Length ; i++ ) {
             int tmpHeal = heal;
             int beforeHP = ( int )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + searchLiveEnemy[ i ] ][ "hitpoint" ];

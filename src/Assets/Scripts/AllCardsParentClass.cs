@@ -407,7 +407,7 @@ public class AllCardsParentClass : MonoBehaviour {
     iTween.FadeTo( card, iTween.Hash( "alpha", 0f, "time", 0.3f, "easetype", iTween.EaseType.linear ) );
 
     switch ( action ) {
-      case 0:
+      case Constants.FOLD:
         // 吹っ飛ばす
         iTween.MoveTo( card, iTween.Hash(
                          "path",       Constants.FOLD_PATH,
@@ -418,7 +418,7 @@ public class AllCardsParentClass : MonoBehaviour {
                          "oncompletetarget", gameObject
                         ) );
         break;
-      case 1:
+      case Constants.HIGH:
         // 回転
         iTween.RotateTo ( card.transform.GetChild( 1 ).gameObject, iTween.Hash(
                           "z", -15f,
@@ -434,7 +434,7 @@ public class AllCardsParentClass : MonoBehaviour {
                        "oncompletetarget", gameObject
                        ) );
         break;
-      case 2:
+      case Constants.LOW:
         // 回転
         iTween.RotateTo ( card.transform.GetChild( 1 ).gameObject, iTween.Hash(
                           "z", 15f,

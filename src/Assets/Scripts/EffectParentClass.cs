@@ -189,7 +189,7 @@ public class EffectParentClass : MonoBehaviour {
 		yield return new WaitForSeconds(anime_delay);
 		
 		audio_ctrl.StopBGM();
-		audio_ctrl.PlaySE(7);
+		audio_ctrl.PlaySE(AudioController.SE_GAME_OVER);
 		GameObject game_end_parent_obj = GameObject.Find("GameEndText"); 
 		game_end_parent_obj.transform.position = new Vector3(0f, 9f, 3f);
 		
@@ -391,7 +391,7 @@ public class EffectParentClass : MonoBehaviour {
 	}
 
 	void ReadyForScratch () {
-		game_ctrl.SendMessage("PlaySE", 3);
+		game_ctrl.SendMessage("PlaySE", AudioController.SE_DAMAGE);
 		game_ctrl.SendMessage("PlayLoseVoiceSE");
 		scratch.renderer.enabled = true;
 	}

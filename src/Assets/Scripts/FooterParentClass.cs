@@ -334,7 +334,7 @@ public class FooterParentClass : MonoBehaviour {
 				"oncomplete", "EndAllDisplayRedMasked",
 				"oncompletetarget", gameObject
 				));
-			gc_obj.SendMessage("PlaySE", 2);
+			gc_obj.SendMessage("PlaySE", AudioController.SE_ATTACK);
 				Vector3 random_pos = new Vector3(random_x,random_y,0.0f);
 				Vector3 explode_pos = yardstick_pos + random_pos;
 				random_rad+=2.4f;

@@ -61,7 +61,7 @@ public class GameController : MonoBehaviour
 	///選ぶ
 	///<br> 選んだ結果は-1です</br>
 	/// </summary>
-	private int select = -1;
+	private int select = Constants.NONE;
 	
 	private bool treasureFlag;
 	private bool gameEndFlag = false;
@@ -108,7 +108,7 @@ public class GameController : MonoBehaviour
 		
 		//set state
 		next_step = STEP.LOADING;
-		select    = -1; 
+		select    = Constants.NONE; 
 		start_anime_end_flg = false;
 		game_end_anime_flg = false;
 		perfect_anime_flg = false;
@@ -230,14 +230,14 @@ public class GameController : MonoBehaviour
 
 					for(int i = 0; i < json_ranking_point_result_list.Count; i++){
 
-						if(int.Parse(json_ranking_point_result_list[i]["data_type"].ToString()) == 3){
+						if(int.Parse(json_ranking_point_result_list[i]["data_type"].ToString()) == EventManager.ONE_STAGE_RANKING){
 							
 							event_manager.SetColosseumParts();
 							
 							event_manager.SetHighScore(int.Parse(json_ranking_point_result_list[i]["ranking_point"].ToString()));
 							
 							// マジシャンの補正を表示する
-							event_manager.SetRevisingEffect(sp_effect_manager.GetEffect(1));
+							event_manager.SetRevisingEffect(sp_effect_manager.GetEffect(SpecialEffectManager.EFFECT_POINT_REVISING));
 
 							// 現在のポイント状況を更新
 							event_manager.SetCurrentPointData((int)point["battle_enemy_defeat_point_total"],
@@ -481,7 +481,7 @@ public class GameController : MonoBehaviour
 				//animation
 				animation_ctrl.StartAnimation(card_parent, sabao_parent, enemy_parent, header_parent, footer_parent,effect_parent);
 				//check touch
-				select = -1;
+				select = Constants.NONE;
 				
 				if(Constants.touch_ok_flg){
 					if(!clear_flag || !gameover_flag){
@@ -804,7 +804,7 @@ public class GameController : MonoBehaviour
 	//======================================================================
 	private int checkTouch()
 	{
-		if(Input.touchCount <= 0) return -1;
+		if(Input.touchCount <= 0) return Constants.NONE;
 		Touch touch = Input.GetTouch(0);
 		Vector3 touchPoint = touch.position;
 		
@@ -835,7 +835,7 @@ public class GameController : MonoBehaviour
 					
 					modal_id = ModalParentClass.MODAL_ID.RETIRE;
 					modal_btn_num = 2;
-					return 15;
+					return Constants.RETIRE;
 					
 				}
 				else if(btn_name == "EnemyBody"){//EnemyBody
@@ -905,7 +905,7 @@ public class GameController : MonoBehaviour
 						delta_btn = string.Empty;
 						long_tap_timer = LONG_TAP_TIME;
 						
-						return 0;
+						return Constants.FOLD;
 					}
 				}else{
 					long_tap_timer = LONG_TAP_TIME;
@@ -926,7 +926,7 @@ public class GameController : MonoBehaviour
 				inputPosition = Vector2.zero;
 				flick_flg = false;
 				flick_timer = FLICK_TIME;
-				return 1;
+				return Constants.HIGH;
 			}//flick up
 			else if (inputPosition.y - outputPosition.y >  60f 
 			         && flick_flg 
@@ -934,7 +934,7 @@ public class GameController : MonoBehaviour
 				inputPosition = Vector2.zero;
 				flick_flg = false;
 				flick_timer = FLICK_TIME;
-				return 2;
+				return Constants.LOW;
 			}
 			else if (inputPosition.x - outputPosition.x < - 75f 
 			         && flick_flg 
@@ -952,7 +952,7 @@ public class GameController : MonoBehaviour
 					modal_btn_num = 2;
 					
 				}
-				return 0;
+				return Constants.FOLD;
 			}else{
 				//is it try ignite the skill ?
 				if(delta_btn.Contains("Sabao") &&
@@ -975,32 +975,32 @@ public class GameController : MonoBehaviour
 											delta_btn = "1";
 											modal_id = ModalParentClass.MODAL_ID.SKILL1;
 											modal_btn_num = 2;
-											return 3;
+											return Constants.SKILL1;
 										case 2:
 											delta_btn = "2";
 											modal_id = ModalParentClass.MODAL_ID.SKILL2;
 											modal_btn_num = 2;
-											return 4;
+											return Constants.SKILL2;
 										case 3:
 											delta_btn = "3";
 											modal_id = ModalParentClass.MODAL_ID.SKILL3;
 											modal_btn_num = 2;
-											return 5;
+											return Constants.SKILL3;
 										case 4:
 											delta_btn = "4";
 											modal_id = ModalParentClass.MODAL_ID.SKILL4;
 											modal_btn_num = 2;
-											return 6;
+											return Constants.SKILL4;
 										case 5:
 											delta_btn = "5";
 											modal_id = ModalParentClass.MODAL_ID.SKILL5;
 											modal_btn_num = 2;
-											return 7;
+											return Constants.SKILL5;
 										case 6:
 											delta_btn = "6";
 											modal_id = ModalParentClass.MODAL_ID.SKILL6;
 											modal_btn_num = 2;
-											return 8;
+											return Constants.SKILL6;
 									}
 								}
 							}
@@ -1018,7 +1018,7 @@ public class GameController : MonoBehaviour
 			flick_timer = FLICK_TIME;
 		}
 
-		return -1;
+		return Constants.NONE;
 	}
 	
 	//======================================================================
@@ -1168,7 +1168,7 @@ public class GameController : MonoBehaviour
 		string attackedMessage = string.Empty;
 		
 		switch(select){
-			case 0:
+			case Constants.FOLD:
 				if(!foldFlag){
 					Constants.Log("FOLD");
 					foldFlag = true;
@@ -1188,11 +1188,11 @@ public class GameController : MonoBehaviour
 					}
 				}
 				break;
-			case 1:
-			case 2:
+			case Constants.HIGH:
+			case Constants.LOW:
 				string high_or_low = string.Empty;
 				
-				if (select == 1){
+				if (select == Constants.HIGH){
 					high_or_low = "HIGH";
 				} else {
 					high_or_low = "LOW";
@@ -1216,7 +1216,7 @@ public class GameController : MonoBehaviour
 							if(combo >= 12){
 								//Turn up 13 cards
 								card_parent.GoUpCard(nextNumber);
-							}else if(select == 1){
+							}else if(select == Constants.HIGH){
 								card_parent.TurnUpCardHigh(nextNumber);
 							}else{
 								card_parent.TurnUpCardLow(nextNumber);
@@ -1276,7 +1276,7 @@ public class GameController : MonoBehaviour
 						// カードをめくる処理
 						if(currentNumber <= 12){
 							int nextNumber = currentNumber + 1;
-							if(select == 1){
+							if(select == Constants.HIGH){
 								card_parent.TurnUpCardHigh(nextNumber);
 							}else{
 								card_parent.TurnUpCardLow(nextNumber);
@@ -1284,7 +1284,7 @@ public class GameController : MonoBehaviour
 						}
 						
 						if(event_manager.IsColosseum
-							&& sp_effect_manager.hasEffectOf(EffectConvert.MAGIC) && sp_effect_manager.GetEffect((int)EffectConvert.MAGIC) > 0
+							&& sp_effect_manager.hasEffectOf(EffectConvert.MAGIC) && sp_effect_manager.GetEffect(EffectConvert.MAGIC) > 0
 							&& combo + 1 == currentNumber
 							&& combo >= sp_effect_manager.MagicStartComboPoint){
 							
@@ -1299,7 +1299,7 @@ public class GameController : MonoBehaviour
 						
 						effect_parent.ScratchAnimationFromGcObj(gameObject, Constants.turn_up_time);
 						
-						footer_parent.AllDisplayRedMasked((float)Constants.turn_up_time, (int)combo + 1);
+						footer_parent.AllDisplayRedMasked(Constants.turn_up_time, combo + 1);
 						
 						//not pink
 						if((string)JsonBattleData.json_data["card"]["card_attribute"][currentNumber] != "pink"){
@@ -1358,24 +1358,24 @@ public class GameController : MonoBehaviour
 	private STEP ChangeStep(int select)
 	{
 		switch(select){
-			case 1:
-			case 2:
+			case Constants.HIGH:
+			case Constants.LOW:
 				return STEP.UPDATE_DATA;
-			case 3://memo touch event is canceled
-			case 4:
-			case 5:
-			case 6:
-			case 7:
-			case 8:
-			case 9:
-			case 10:
-			case 11:
-			case 12:
-			case 13:
-			case 14:
-			case 15:// when skill try, is called
+			case Constants.SKILL1://memo touch event is canceled
+			case Constants.SKILL2:
+			case Constants.SKILL3:
+			case Constants.SKILL4:
+			case Constants.SKILL5:
+			case Constants.SKILL6:
+			case Constants.SKILL_CONF1:
+			case Constants.SKILL_CONF2:
+			case Constants.SKILL_CONF3:
+			case Constants.SKILL_CONF4:
+			case Constants.SKILL_CONF5:
+			case Constants.SKILL_CONF6:
+			case Constants.RETIRE:// when skill try, is called
 			//INFO:FOLD ONLY memo touch event is canceled
-			case 0:
+			case Constants.FOLD:
 				return STEP.MODAL;
 		}
 		return STEP.NONE;
@@ -1600,12 +1600,12 @@ public class GameController : MonoBehaviour
 	
 	public void OnEndMagicEffectAnimation(){
 		
-		JsonData magic_effect_value = JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex((int)EffectConvert.MAGIC)]["effect"];
+		JsonData magic_effect_value = JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex(EffectConvert.MAGIC)]["effect"];
 		
 		if(magic_effect_value.GetJsonType() == JsonType.Int){
-			JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex((int)EffectConvert.MAGIC)]["effect"] = (int)magic_effect_value - 1;
+			JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex(EffectConvert.MAGIC)]["effect"] = (int)magic_effect_value - 1;
 		}else if(magic_effect_value.GetJsonType() == JsonType.String){
-			JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex((int)EffectConvert.MAGIC)]["effect"] = int.Parse(magic_effect_value.ToString()) - 1 +"";
+			JsonBattleData.json_data["appendix"]["character_effect"][sp_effect_manager.GetEffectIndex(EffectConvert.MAGIC)]["effect"] = int.Parse(magic_effect_value.ToString()) - 1 +"";
 		}
 
 		combo++;

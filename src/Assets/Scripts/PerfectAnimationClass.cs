@@ -111,8 +111,8 @@ public class PerfectAnimationClass : MonoBehaviour
 		
 		case STEP.NUMBER:
 			StartCoroutine(MakeBurnColorObj());//燃えだす演出コルーチン起動
-			audio_ctrl.PlaySE(14);//音出力
-			audio_ctrl.PlaySE(15);
+			audio_ctrl.PlaySE(AudioController.SE_PERFECT_VOICE);//音出力
+			audio_ctrl.PlaySE(AudioController.SE_PERFECT);
 			transform.Find("ThunderEffect").renderer.enabled = true;
 			transform.Find("Housha").renderer.enabled = true;
 			
@@ -142,7 +142,7 @@ public class PerfectAnimationClass : MonoBehaviour
 			break;
 		
 		case STEP.CAMERA_SHAKE:
-			audio_ctrl.PlaySE(16);//音出力
+			audio_ctrl.PlaySE(AudioController.SE_SHAKE);//音出力
 			//カメラ振動演出
 			iTween.ShakePosition(Camera.main.gameObject, iTween.Hash("x",-0.1f,"time",1.8f,"easetype", iTween.EaseType.linear));
 			timer = 1.4f;
@@ -150,7 +150,7 @@ public class PerfectAnimationClass : MonoBehaviour
 			break;
 		
 		case STEP.THUNDER:
-			audio_ctrl.PlaySE(17);//音出力
+			audio_ctrl.PlaySE(AudioController.SE_WIND);//音出力
 			//サンダー演出
 			thunder_obj.renderer.enabled = true;
 			thunder_obj.renderer.material.color = new Color(1,1,1,1);

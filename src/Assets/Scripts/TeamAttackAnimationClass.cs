@@ -87,7 +87,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
                 break;
             case STEP.ATTACK:
                 for (int i = 0; i < animation_info.member.Length; i++) {
-                    transform.parent.gameObject.SendMessage("PlaySE", 12);	// Attack SE再生
+                    transform.parent.gameObject.SendMessage("PlaySE", AudioController.SE_SKILL);	// Attack SE再生
                     MakeAttackEffect(animation_info.member[i], enemy_parent.enemy_children[animation_info.target[i]].pos, speed);
                 }
                 next_step = STEP.ATTACKING;//次へ
@@ -114,7 +114,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
                     enemy_parent.enemy_children[animation_info.target[i]].Damage(animation_info.atkPt[i]);
                     enemy_parent.enemy_children[animation_info.target[i]].DamageAnimation(speed);
                     if (animation_info.isDead[i] != 0) {
-                        transform.parent.gameObject.SendMessage("PlaySE", 13);	// 敵死亡 SE再生
+                        transform.parent.gameObject.SendMessage("PlaySE", AudioController.SE_DEAD);	// 敵死亡 SE再生
                         enemy_parent.EnemyDeadAnimation(animation_info.target[i]);
                         // メダル獲得時の処理
                         if (animation_info.medal != 0) {
@@ -134,7 +134,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
                 else {
                     int seed = Time.frameCount;
                     for (int i = 0; i < animation_info.member.Length; i++) {
-                        transform.parent.gameObject.SendMessage("PlaySE", 2);	// Hit SE再生
+                        transform.parent.gameObject.SendMessage("PlaySE", AudioController.SE_ATTACK);	// Hit SE再生
                         Vector3 vec = enemy_parent.enemy_children[animation_info.target[i]].pos;
 
                         //ヒットエフェクトにちょっとしたズレを加える
@@ -161,7 +161,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
                     for (int i = 0; i < animation_info.member.Length; i++) {
                         MakeBackSabaoAnimation(animation_info.member[i]);
                     }
-                    transform.parent.gameObject.SendMessage("PlaySE", 4);	// 戻るSE
+                    transform.parent.gameObject.SendMessage("PlaySE", AudioController.SE_SABAO_BACK);	// 戻るSE
 
                     next_step = STEP.ANIMATION_END;
                     break;
@@ -231,7 +231,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
 		} else {
 			// ヒットSE再生
 			iTween.ColorFrom(hit, iTween.Hash("a", 0, "delay", delay, "time", 0.01f, 
-			                                  "oncomplete", "PlaySE", "oncompleteparams", 2, "oncompletetarget", transform.parent.gameObject));
+			                                  "oncomplete", "PlaySE", "oncompleteparams", AudioController.SE_ATTACK, "oncompletetarget", transform.parent.gameObject));
 			iTween.MoveBy(hit, iTween.Hash("x", 0, "time", 0.5f / speed, "delay", delay, "easetype", iTween.EaseType.easeInBack,
 			                               "oncomplete", "DestroyObject", "oncompleteparams", hit, "oncompletetarget", transform.parent.gameObject));
 		}

@@ -58,14 +58,14 @@ public class TeamSkillHealAnimationClass : MonoBehaviour {
                 break;
             case STEP.HEAL:
                 sabao_parent.Heal(animation_info.healHp[0]);
-                transform.parent.GetComponent<GameController>().PlaySE(8);	// 回復 SE再生
+                transform.parent.GetComponent<GameController>().PlaySE(AudioController.SE_HEAL);	// 回復 SE再生
                 sabao_parent.SetHpCount((int)JsonBattleData.json_data["team"]["status"]["total_hitpoint"]);
                 next_step = STEP.BACK;//次へ
                 break;
             case STEP.BACK:
                 for (int i = 0; i < animation_info.member.Length; i++) {
                     MakeBackSabaoAnimation(animation_info.member[i]);
-                    transform.parent.gameObject.SendMessage("PlaySE", 4);	// 戻るSE
+                    transform.parent.gameObject.SendMessage("PlaySE", AudioController.SE_SABAO_BACK);	// 戻るSE
                 }
                 next_step = STEP.ANIMATION_END;
                 break;

@@ -399,10 +399,10 @@ public class TutrialController : MonoBehaviour
                     }
                     break;
                 case STEP.TUTRIAL_POP9:
-                    card_parent.BlowOffCard(currentNumber, 1);//吹き飛ぶ
+                    card_parent.BlowOffCard(currentNumber, Constants.HIGH);//吹き飛ぶ
                     card_parent.TurnUpCardHigh(currentNumber = currentNumber + 1);//Prev to Next(次へのトランジション)
                     combo++;
-                    JsonBattleData.json_data["battle"]["combo"] = (JsonData)combo;//コンボ更新
+                    JsonBattleData.json_data["battle"]["combo"] = combo;//コンボ更新
                     effect_parent.WinTextMove();
                     effect_parent.ComboAnimation(Constants.turn_up_time, combo);//コンボ演出
                     next_step = STEP.TUTRIAL_POP10;
@@ -518,10 +518,10 @@ public class TutrialController : MonoBehaviour
                     }
                     break;
                 case STEP.TUTRIAL_POP15:
-                    card_parent.BlowOffCard(currentNumber, 2);//吹き飛ぶ
+                    card_parent.BlowOffCard(currentNumber, Constants.LOW);//吹き飛ぶ
                     card_parent.TurnUpCardLow(currentNumber = currentNumber + 1);//Prev to Next(次へのトランジション)
                     combo++;
-                    JsonBattleData.json_data["battle"]["combo"] = (JsonData)combo;//コンボ更新
+                    JsonBattleData.json_data["battle"]["combo"] = combo;//コンボ更新
                     effect_parent.WinTextMove();
                     effect_parent.ComboAnimation(Constants.turn_up_time, combo);//コンボ演出
                     SetTimer(1.7f);
@@ -607,10 +607,10 @@ public class TutrialController : MonoBehaviour
                     }
                     break;
                 case STEP.TUTRIAL_POP20:
-                    card_parent.BlowOffCard(currentNumber, 2);//吹き飛ぶ
+                    card_parent.BlowOffCard(currentNumber, Constants.LOW);//吹き飛ぶ
                     card_parent.TurnUpCardLow(currentNumber = currentNumber + 1);//Prev to Next(次へのトランジション)
                     combo++;
-                    JsonBattleData.json_data["battle"]["combo"] = (JsonData)combo;//コンボ更新
+                    JsonBattleData.json_data["battle"]["combo"] = combo;//コンボ更新
                     effect_parent.WinTextMove();
                     effect_parent.ComboAnimation(Constants.turn_up_time, combo);//コンボ演出
                     money = (int)JsonBattleData.json_data["battle"]["money"];
@@ -670,7 +670,7 @@ public class TutrialController : MonoBehaviour
                         pop_up_id = 16;
                         audio_ctrl.Init();
                         audio_ctrl.PlayBGM(5);//戦闘前提のチュートリアルが故Team0
-                        audio_ctrl.PlaySE(10);//セッション開始音
+                        audio_ctrl.PlaySE(AudioController.SE_WARNING);//セッション開始音
                         next_step = STEP.START_ANIME_PLAY;
                     }
                     break;//開始前
@@ -740,9 +740,9 @@ public class TutrialController : MonoBehaviour
                     }
                     break;
                 case STEP.TUTRIAL_POP3:
-                    card_parent.BlowOffCard(currentNumber, 0);//吹き飛ぶ
+                    card_parent.BlowOffCard(currentNumber, Constants.FOLD);//吹き飛ぶ
                     effect_parent.FoldTextMove();
-                    JsonBattleData.json_data["battle"]["skill_limit"][0] = (JsonData)1;//サバオが使える残すカード枚数を1に
+                    JsonBattleData.json_data["battle"]["skill_limit"][0] = 1;//サバオが使える残すカード枚数を1に
                     SkillCntCht();//サバオをタップできるか更新する
                     sabao_parent.SetSabaoCanMoveSkillOrNot(0, true);//スキルを使えるように
                     card_parent.TurnUpCardHigh(currentNumber + 1);
@@ -879,7 +879,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.GAMECLEAR:
                     if (!IsShowedPopUp())
                     {
-                        PlaySE(6);
+                        PlaySE(AudioController.SE_GAME_CLEAR);
                         effect_parent.GameClearMove();
                         next_step = STEP.GAMECLEAR_WAIT;//処理なしで次へ
                     }
@@ -1027,9 +1027,9 @@ public class TutrialController : MonoBehaviour
     public void CardShuffle()
     {
         currentNumber = 1;
-        JsonBattleData.json_data["battle"]["current_number"] = (JsonData)currentNumber;
+        JsonBattleData.json_data["battle"]["current_number"] = currentNumber;
         combo = 0;//コンボも0から
-        JsonBattleData.json_data["battle"]["combo"] = (JsonData)combo;
+        JsonBattleData.json_data["battle"]["combo"] = combo;
         //次のカードを全体に出し直したり、スリーブカード出したり、後処理
         card_parent.MakeCards(currentNumber);
         card_parent.DealTheCards(currentNumber);
@@ -1070,7 +1070,7 @@ public class TutrialController : MonoBehaviour
             if (check)
             {
                 int cnt = (int)JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"];
-                JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] = (JsonData)cnt++;
+                JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] = cnt++;
                 if ((int)JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] >= (int)JsonBattleData.json_data["battle"]["skill_limit"][i - 1])
                 {
                     sabao_parent.SetSabaoCanMoveSkillOrNot(i - 1, true);//スキルを使えるように
@@ -1136,9 +1136,9 @@ public class TutrialController : MonoBehaviour
                 perfect_anime_flg = true;
                 card_parent.SetCardBlackMask(currentNumber);
                 int cnt = (int)JsonBattleData.json_data["battle"]["perfect_count"];//パーフェクトカウントインクリメント
-                JsonBattleData.json_data["battle"]["perfect_count"] = (JsonData)(cnt + 1);//パーフェクト回数インクリメント
+                JsonBattleData.json_data["battle"]["perfect_count"] = cnt + 1;//パーフェクト回数インクリメント
                 combo = 0;
-                JsonBattleData.json_data["battle"]["combo"] = (JsonData)combo;//コンボはリセット
+                JsonBattleData.json_data["battle"]["combo"] = combo;//コンボはリセット
             }
             else
             {
@@ -1168,7 +1168,7 @@ public class TutrialController : MonoBehaviour
 
     public void ScratchAnimationSE()
     {
-        PlaySE(3);
+        PlaySE(AudioController.SE_DAMAGE);
     }
 
     public void PlaySabaoBurstSE(int sabao_id)
@@ -1190,7 +1190,7 @@ public class TutrialController : MonoBehaviour
             enemy_parent.DropShakeMove();//サバオが揺れて、カードが落ちる
         }
         yield return new WaitForSeconds(1.8f);
-        PlaySE(6);
+        PlaySE(AudioController.SE_GAME_CLEAR);
         effect_parent.GameClearMove();//ゲームクリア演出
     }
 

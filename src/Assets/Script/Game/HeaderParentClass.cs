@@ -130,8 +130,8 @@ public class HeaderParentClass : MonoBehaviour{
 	
 	// 演出が終わったときに2段目画面を元に戻す
 	void FadeQuestMask2Of2(){
-		OnCompleteTween((int)START_BATTLE_QUEST_FADE_IN_TWEEN);
-		iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 0.3f, "oncomplete", "BackGroundWalkAnimePiece", "oncompleteparams", (int)START_BATTLE_QUEST_FADE_OUT_TWEEN, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
+		OnCompleteTween(START_BATTLE_QUEST_FADE_IN_TWEEN);
+		iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 0.3f, "oncomplete", "BackGroundWalkAnimePiece", "oncompleteparams", START_BATTLE_QUEST_FADE_OUT_TWEEN, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
 	}
 
 	//================================================
@@ -153,8 +153,8 @@ public class HeaderParentClass : MonoBehaviour{
 		iTween.FadeFrom(warn_text, iTween.Hash("alpha", 0.0f, "time", 0.8f, "looptype", "pingpong", "easetype", iTween.EaseType.linear));
 		
 		iTween.ColorTo(warn_text, iTween.Hash("a", 0f, "time",time,"delay",2.4f));
-		iTween.MoveTo(warn_text,iTween.Hash("x",0f, "time",2.4f,"oncomplete","OnCompleteTween","oncompleteparams",(int)START_BOSS_BATTLE_TEXT_TWEEN,"oncompletetarget",gameObject));
-		iTween.ScaleTo(warn_text, iTween.Hash("x", 1f, "time",2f, "oncomplete", "OnCompleteTween","oncompleteparams",(int)START_BOSS_BATTLE_TEXT_TWEEN2,"oncompletetarget",gameObject));
+		iTween.MoveTo(warn_text,iTween.Hash("x",0f, "time",2.4f,"oncomplete","OnCompleteTween","oncompleteparams",START_BOSS_BATTLE_TEXT_TWEEN,"oncompletetarget",gameObject));
+		iTween.ScaleTo(warn_text, iTween.Hash("x", 1f, "time",2f, "oncomplete", "OnCompleteTween","oncompleteparams",START_BOSS_BATTLE_TEXT_TWEEN2,"oncompletetarget",gameObject));
 	}
 
 	// 画面の遷移を行って演出を頑張ってみる
@@ -172,17 +172,17 @@ public class HeaderParentClass : MonoBehaviour{
 			
 			// filterをかける
 			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0.55f, "time", 0.8f, "easetype", iTween.EaseType.linear));
-			iTween.FadeTo(warn_text, iTween.Hash("alpha", 1.0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)1, "oncompletetarget", gameObject));
+			iTween.FadeTo(warn_text, iTween.Hash("alpha", 1.0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 1, "oncompletetarget", gameObject));
 			break;
 		case 1:
 			// フィルターを解除する
 			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 0.8f, "easetype", iTween.EaseType.linear));
-			iTween.FadeTo(warn_text, iTween.Hash("alpha", 0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)2, "oncompletetarget", gameObject));
+			iTween.FadeTo(warn_text, iTween.Hash("alpha", 0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 2, "oncompletetarget", gameObject));
 			break;
 		case 2:
 			// フィルターをかける
 			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0.55f, "time", 0.8f, "easetype", iTween.EaseType.linear));
-			iTween.FadeTo(warn_text, iTween.Hash("alpha", 1.0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)3, "oncompletetarget", gameObject));
+			iTween.FadeTo(warn_text, iTween.Hash("alpha", 1.0f, "time", 0.8f, "easetype", iTween.EaseType.linear, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 3, "oncompletetarget", gameObject));
 			break;
 		case 3:
 			// パーティクルをインスタンス化
@@ -191,20 +191,20 @@ public class HeaderParentClass : MonoBehaviour{
 
 			iTween.FadeTo(warn_text, iTween.Hash("alpha",0f, "time", 0.1f, "easetype", iTween.EaseType.linear));
 		
-			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 1.0f, "time", 0.2f, "delay", 0.1f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)4, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
+			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 1.0f, "time", 0.2f, "delay", 0.1f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 4, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
 			break;
 		case 4:
 			iTween.Stop(quest_stage);
 			SetStagePositionAndScale();
 
-			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 0.3f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)5, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
+			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 0.3f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 5, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
 			break;
 		case 5:
-			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 1.3f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", (int)6, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
+			iTween.FadeTo(quest_mask, iTween.Hash("alpha", 0f, "time", 1.3f, "oncomplete", "StartBossBattleTextAnimation2", "oncompleteparams", 6, "oncompletetarget", gameObject, "easetype", iTween.EaseType.linear));
 			break;
 		case 6:
 			GameObject.Find("GameController").SendMessage("EndStartAnimeMessage");
-			iTween.FadeTo(quest_mask,iTween.Hash("alpha",0f,"time",0.2f,"oncomplete","StartBossBattleTextAnimation2","oncompleteparams",(int)7,"oncompletetarget",gameObject,"easetype",iTween.EaseType.linear));
+			iTween.FadeTo(quest_mask,iTween.Hash("alpha",0f,"time",0.2f,"oncomplete","StartBossBattleTextAnimation2","oncompleteparams",7,"oncompletetarget",gameObject,"easetype",iTween.EaseType.linear));
 			break;
 		case 7:
 			iTween.Stop(quest_mask);
@@ -223,7 +223,7 @@ public class HeaderParentClass : MonoBehaviour{
 
 		GameObject boss_anime_obj = Instantiate(Resources.Load("Prefab/EffectPrefab/BossAnimePrefab2")) as GameObject;
 		boss_anime_obj.name = "BossAnimeObject";
-		iTween.MoveTo(boss_anime_obj, iTween.Hash("x", 0f, "time", 2f, "oncomplete", "OnCompleteTween", "oncompleteparams",(int)MAKE_BOSS_BATTLE_TWEEN, "oncompletetarget", gameObject));
+		iTween.MoveTo(boss_anime_obj, iTween.Hash("x", 0f, "time", 2f, "oncomplete", "OnCompleteTween", "oncompleteparams",MAKE_BOSS_BATTLE_TWEEN, "oncompletetarget", gameObject));
 	}
 	
 	//================================================
@@ -285,7 +285,7 @@ public class HeaderParentClass : MonoBehaviour{
 	// コルーチン
 	public IEnumerator MedalAnimation(float delay){
 		// 音楽
-		GameObject.Find("GameController").gameObject.SendMessage("PlaySE",(int)8);
+		GameObject.Find("GameController").gameObject.SendMessage("PlaySE",AudioController.SE_HEAL);
 		
 		yield return new WaitForSeconds(delay);
 

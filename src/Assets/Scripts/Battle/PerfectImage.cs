@@ -166,7 +166,7 @@ public class EventPerfectImage : MonoBehaviour
 	public void PlaySE(){
 		AudioController ac = GameObject.Find("AudioController").GetComponent<AudioController>();
 		if(ac != null){
-			ac.PlaySE(12);
+			ac.PlaySE(AudioController.SE_SKILL);
 		}
 	}
 }
