@@ -9,7 +9,7 @@ public class AllCardsParentClass : MonoBehaviour {
   private GameObject next_card_obj;
   private SpriteRenderer next_card_back;
   private SpriteRenderer next_card_front;
-  private SpriteRenderer next_card_number_uper;
+  private SpriteRenderer next_card_number_upper;
   private SpriteRenderer next_card_number_lower;
 
   // 初期化
@@ -46,7 +46,7 @@ public class AllCardsParentClass : MonoBehaviour {
       card.gameObject.name = "PreCard" + num;
 
       // 属性の名前を取得
-      int attr_name = this.GetAttributeNumber( (string)JsonBattleData.json_data["card"]["card_attribute"][(MAX_NUMBER -attr_num)] );
+      int attr_number = this.GetAttributeNumber( (string)JsonBattleData.json_data["card"]["card_attribute"][(MAX_NUMBER -attr_num)] );
       attr_num++;
 
       // SpriteHolderクラスのインスタンスを取得
@@ -55,7 +55,7 @@ public class AllCardsParentClass : MonoBehaviour {
       // カード表面を取得
       SpriteRenderer card_f_sprite_rend = (card.transform.Find ( "CardFront" ).gameObject).renderer.GetComponent<SpriteRenderer>();
       card_f_sprite_rend.sortingOrder += num;
-      card_f_sprite_rend.sprite = spr_store.card_f_holder[attr_name];
+      card_f_sprite_rend.sprite = spr_store.card_f_holder[attr_number];
       // 数値を取得
       SpriteRenderer card_f_lower_num_sp_ren = (card_f_sprite_rend.transform.Find ( "CardLowerNumber" ).gameObject).GetComponent<SpriteRenderer>();
       card_f_lower_num_sp_ren.sortingOrder += num;
@@ -68,7 +68,7 @@ public class AllCardsParentClass : MonoBehaviour {
       // カード裏面を取得
       SpriteRenderer card_b_sprite_rend = (card.transform.Find ( "CardBack" ).gameObject).renderer.GetComponent<SpriteRenderer>();
       card_b_sprite_rend.sortingOrder += num;
-      card_b_sprite_rend.sprite = spr_store.card_b_holder[attr_name];
+      card_b_sprite_rend.sprite = spr_store.card_b_holder[attr_number];
 
       // 親オブジェクトを設定して、まとめる
       card.transform.parent = this.transform;
@@ -94,12 +94,12 @@ public class AllCardsParentClass : MonoBehaviour {
     this.next_card_obj = GameObject.Find( "Card"+next_card_num );
     this.next_card_front = this.next_card_obj.transform.Find( "CardFront" ).gameObject.GetComponent<SpriteRenderer>();
     this.next_card_back = this.next_card_obj.transform.Find( "CardBack" ).gameObject.GetComponent<SpriteRenderer>();
-    this.next_card_number_uper = this.next_card_front.transform.GetChild( 0 ).gameObject.GetComponent<SpriteRenderer>();
+    this.next_card_number_upper = this.next_card_front.transform.GetChild( 0 ).gameObject.GetComponent<SpriteRenderer>();
     this.next_card_number_lower = this.next_card_front.transform.GetChild( 1 ).gameObject.GetComponent<SpriteRenderer>();
     
     // カード数値を取得
     int card_num = (int)JsonBattleData.json_data["card"]["card_number"][(next_card_num - 1)];
-    this.next_card_number_uper.sprite = this.gc_obj.GetComponent<SpriteHolder>().number_holder[(card_num - 1)];
+    this.next_card_number_upper.sprite = this.gc_obj.GetComponent<SpriteHolder>().number_holder[(card_num - 1)];
     this.next_card_number_lower.sprite = this.gc_obj.GetComponent<SpriteHolder>().number_holder[(card_num - 1)];
   }
 

@@ -84,12 +84,12 @@ public class EnemyParameter : MonoBehaviour {
 	public void SetEnemyImage (Sprite img, Sprite img_2, int enemy_size) {
 		body = transform.Find("EnemyBody").gameObject;
 		body.GetComponent<SpriteRenderer>().sprite = img;
-		SpriteRenderer tmp_1 = body.GetComponent<SpriteRenderer>();
-		tmp_1.sortingOrder += id*5;
+		SpriteRenderer body_renderer = body.GetComponent<SpriteRenderer>();
+		body_renderer.sortingOrder += id*5;
 		GameObject enemy_white = transform.Find("EnemyWhite").gameObject;
 		enemy_white.GetComponent<SpriteRenderer>().sprite = img_2;
-		SpriteRenderer tmp_2 = enemy_white.GetComponent<SpriteRenderer>();
-		tmp_2.sortingOrder += id*5;
+		SpriteRenderer white_renderer = enemy_white.GetComponent<SpriteRenderer>();
+		white_renderer.sortingOrder += id*5;
 		transform.Find("EnemyWhite").gameObject.GetComponent<SpriteRenderer>().enabled = false;
 
 		body.AddComponent<BoxCollider2D>();

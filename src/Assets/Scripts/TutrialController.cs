@@ -76,7 +76,7 @@ public class TutrialController : MonoBehaviour
     private GameObject a_pop;//矢印ポップアップ
     private GameObject sabao_arrows;//スキルの矢印３連発
     private GameObject finger;//タップ様式(指)
-    private Vector3 pop_pos_uper;//アイコンが上に表示される時の座標
+    private Vector3 pop_pos_upper;//アイコンが上に表示される時の座標
     private Vector3 pop_pos_lower;//アイコンが下に表示される時の座標
 
     //リザルトフラグ
@@ -119,7 +119,7 @@ public class TutrialController : MonoBehaviour
     void Start()
     {
         t_pop = transform.Find("TutrialPopUp").GetComponent<SpriteRenderer>();
-        pop_pos_uper = new Vector3(0f, 4f, 0f);
+        pop_pos_upper = new Vector3(0f, 4f, 0f);
         pop_pos_lower = Vector3.zero;
         pop_up_id = 0;
         pop_up_flg = false;
@@ -236,7 +236,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP1:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -260,7 +260,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP2:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -279,7 +279,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP3:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.renderer.enabled = true;
                         iTween.FadeFrom(a_pop, iTween.Hash("alpha", 0f, "time", 0.5f, "looptype", "pingpong"));
                         SetOneSecondTimer();
@@ -299,7 +299,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP4:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.transform.position = new Vector3(0f, -2.4f, 0f);
                         SetOneSecondTimer();
                         return;
@@ -318,7 +318,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP5:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.renderer.enabled = false;
                         sabao_arrows.SetActive(true);
                         iTween.FadeFrom(sabao_arrows, iTween.Hash("alpha", 0f, "time", 0.5f, "looptype", "pingpong"));
@@ -366,7 +366,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP7:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.renderer.enabled = false;
                         SetOneSecondTimer();
                         return;
@@ -385,7 +385,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP8:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         finger.renderer.enabled = true;
                         iTween.RotateTo(finger, iTween.Hash("z", -85, "time", 1.3f, "looptype", "loop", "easetype", iTween.EaseType.easeInOutExpo,
                         "onstart", "OnFingerTweenStart", "onstarttarget", gameObject));
@@ -412,7 +412,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP10:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -430,7 +430,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP11:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -461,7 +461,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP12:
                     if (!IsShowedPopUp() && animation_ctrl.IsAllAnimationEnd())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.transform.position = new Vector3(0f, -3f, 0f);
                         a_pop.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
                         a_pop.renderer.enabled = true;
@@ -482,7 +482,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP13:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.transform.position = new Vector3(-2.38f, -3f, 0f);
                         SetOneSecondTimer();
                         return;
@@ -501,7 +501,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP14:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.renderer.enabled = false;
                         finger.renderer.material.color = new Color(1f, 1f, 1f, 1f);
                         finger.renderer.enabled = true;
@@ -532,7 +532,7 @@ public class TutrialController : MonoBehaviour
                     {
                         GameObject combo_obj = GameObject.Find("ComboText");
                         iTween.Stop(combo_obj, true);
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -551,7 +551,7 @@ public class TutrialController : MonoBehaviour
                     //コンボ終了演出
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -590,7 +590,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP19:
                     if (!IsShowedPopUp() && animation_ctrl.IsAllAnimationEnd())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         finger.renderer.material.color = new Color(1f, 1f, 1f, 1f);
                         finger.renderer.enabled = true;
                         finger.transform.localEulerAngles = Vector3.zero;
@@ -721,7 +721,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP2:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         finger.renderer.enabled = true;
                         finger.transform.position = new Vector3(0f, -3.5f, 0f);
                         finger.transform.localEulerAngles = new Vector3(0f, 0f, 270f);
@@ -753,7 +753,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP4:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         finger.renderer.material.color += new Color(0f, 0f, 0f, 255f);
                         finger.transform.position = new Vector3(0.5f, -1.5f, 0f);
                         finger.transform.localEulerAngles = new Vector3(0f, 0f, 330f);
@@ -811,7 +811,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP6:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         SetOneSecondTimer();
                         return;
                     }
@@ -830,7 +830,7 @@ public class TutrialController : MonoBehaviour
                     //次の矢印発生
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.transform.position = new Vector3(-2.7f, 3.3f, 0f);
                         a_pop.transform.localEulerAngles = Vector3.zero;
                         a_pop.renderer.enabled = true;
@@ -857,7 +857,7 @@ public class TutrialController : MonoBehaviour
                 case STEP.TUTRIAL_POP9:
                     if (!IsShowedPopUp())
                     {
-                        SetPopUp(pop_pos_uper);
+                        SetPopUp(pop_pos_upper);
                         a_pop.transform.position = new Vector3(2.7f, 3.3f, 0f);
                         a_pop.renderer.enabled = true;
                         SetOneSecondTimer();

@@ -16,7 +16,7 @@ public class JsonBattleData : MonoBehaviour {
 	public static bool wwwFlag;
 	public static bool continueFlag;
 	string local_json = "/unity_data.json";
-	string[] battObje_name = new string[]{
+	string[] battle_key_names = new string[]{
 		"attribute_powerdown",
 		"attribute_powerup",
 		"battle_count",
@@ -51,7 +51,7 @@ public class JsonBattleData : MonoBehaviour {
 		"bg_music",
 		"local_version"
 	};
-	string[] enemObje_name = new string[]{
+	string[] enemy_key_names = new string[]{
 		"attack",
 		"defeat_exp",
 		"defeat_money",
@@ -73,7 +73,7 @@ public class JsonBattleData : MonoBehaviour {
 		"attribute_id",
 		"character_type"
 	};
-    string[] team_skillObje_name = new string[]{
+    string[] team_skill_key_names = new string[]{
         "base_attribute",
         "card_select_count",
         "effect",
@@ -198,12 +198,12 @@ public class JsonBattleData : MonoBehaviour {
 
 		//データ変換処理-------------------------------------------
 		//バトル全般
-		for(int i = 0; i < battObje_name.Length; i++){
-			if(!json_data["battle"][battObje_name[i]].IsInt){
-				if((string)json_data["battle"][battObje_name[i]] == string.Empty){
-					json_data["battle"][battObje_name[i]] = "0";
+		for(int i = 0; i < battle_key_names.Length; i++){
+			if(!json_data["battle"][battle_key_names[i]].IsInt){
+				if((string)json_data["battle"][battle_key_names[i]] == string.Empty){
+					json_data["battle"][battle_key_names[i]] = "0";
 				}
-				json_data["battle"][battObje_name[i]] = (int)int.Parse(string.Empty + json_data["battle"][battObje_name[i]]);
+				json_data["battle"][battle_key_names[i]] = int.Parse(string.Empty + json_data["battle"][battle_key_names[i]]);
 			}
 		}
 		//ドロップ敵のデータ
@@ -217,7 +217,7 @@ public class JsonBattleData : MonoBehaviour {
 						if((string)json_data["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] == string.Empty){
 							json_data["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = "0";
 						}
-						json_data["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = (int)int.Parse(string.Empty + drop_enemy[drop_enemy_name[j]]);
+						json_data["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = int.Parse(string.Empty + drop_enemy[drop_enemy_name[j]]);
 					}
 				}
 				drop_index++;
@@ -225,29 +225,29 @@ public class JsonBattleData : MonoBehaviour {
 		}
 		//敵のデータ
 		for(int i=1; i<=enemyLength; i++){
-			for(int j = 0; j < enemObje_name.Length; j++){
-				if(!json_data["enemy"]["character"][string.Empty + i][enemObje_name[j]].IsInt){
-					if((string)json_data["enemy"]["character"][string.Empty + i][enemObje_name[j]] == string.Empty){
-						json_data["enemy"]["character"][string.Empty + i][enemObje_name[j]] = "0";
+			for(int j = 0; j < enemy_key_names.Length; j++){
+				if(!json_data["enemy"]["character"][string.Empty + i][enemy_key_names[j]].IsInt){
+					if((string)json_data["enemy"]["character"][string.Empty + i][enemy_key_names[j]] == string.Empty){
+						json_data["enemy"]["character"][string.Empty + i][enemy_key_names[j]] = "0";
 					}
-					json_data["enemy"]["character"][string.Empty + i][enemObje_name[j]] = (int)int.Parse(string.Empty + json_data["enemy"]["character"][string.Empty + i][enemObje_name[j]]);
+					json_data["enemy"]["character"][string.Empty + i][enemy_key_names[j]] = int.Parse(string.Empty + json_data["enemy"]["character"][string.Empty + i][enemy_key_names[j]]);
 				}
 			}
 		}
 
 		//チームキャラ
 		for(int i=1; i<=teamLength; i++){
-			json_data["team"]["character"][string.Empty + i]["attack"] = (int)int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["attack"]);
-			json_data["team"]["character"][string.Empty + i]["card_select_count"] = (int)int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["card_select_count"]);
+			json_data["team"]["character"][string.Empty + i]["attack"] = int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["attack"]);
+			json_data["team"]["character"][string.Empty + i]["card_select_count"] = int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["card_select_count"]);
 			//対応チームスキルのデータ
             string team_skill_check = ToJson(json_data["team"]["character"][string.Empty + i]["data_default_skill"]);
 			if(team_skill_check != "\"null\""){
-	            for (int j = 0; j < team_skillObje_name.Length; j++) {
-	                if (!json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skillObje_name[j]].IsInt) {
-	                    if ((string)json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skillObje_name[j]] == string.Empty) {
-	                        json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skillObje_name[j]] = "0";
+	            for (int j = 0; j < team_skill_key_names.Length; j++) {
+	                if (!json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skill_key_names[j]].IsInt) {
+	                    if ((string)json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skill_key_names[j]] == string.Empty) {
+	                        json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skill_key_names[j]] = "0";
 	                    }
-	                    json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skillObje_name[j]] = (int)int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skillObje_name[j]].ToString());
+	                    json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skill_key_names[j]] = int.Parse(string.Empty + json_data["team"]["character"][string.Empty + i]["data_default_skill"][team_skill_key_names[j]].ToString());
 	                }
 	            }
         	}
@@ -331,12 +331,12 @@ public class JsonBattleData : MonoBehaviour {
 			JsonData json_battle = JsonMapper.ToObject(j_data);
 			//データ変換処理-------------------------------------------
 			//バトル全般
-			for(int i = 0; i < battObje_name.Length; i++){
-				if(!json_battle["battle"][battObje_name[i]].IsInt){
-					if((string)json_battle["battle"][battObje_name[i]] == string.Empty){
-						json_battle["battle"][battObje_name[i]] = "0";
+			for(int i = 0; i < battle_key_names.Length; i++){
+				if(!json_battle["battle"][battle_key_names[i]].IsInt){
+					if((string)json_battle["battle"][battle_key_names[i]] == string.Empty){
+						json_battle["battle"][battle_key_names[i]] = "0";
 					}
-					json_battle["battle"][battObje_name[i]] = (int)int.Parse(string.Empty + json_battle["battle"][battObje_name[i]]);
+					json_battle["battle"][battle_key_names[i]] = int.Parse(string.Empty + json_battle["battle"][battle_key_names[i]]);
 				}
 			}
 			//ドロップ敵のデータ
@@ -350,7 +350,7 @@ public class JsonBattleData : MonoBehaviour {
 							if((string)json_battle["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] == string.Empty){
 								json_battle["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = "0";
 							}
-							json_battle["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = (int)int.Parse(string.Empty + drop_enemy[drop_enemy_name[j]]);
+							json_battle["battle"]["drop_enemy_list"][drop_index][drop_enemy_name[j]] = int.Parse(string.Empty + drop_enemy[drop_enemy_name[j]]);
 						}
 					}
 					drop_index++;
@@ -374,7 +374,7 @@ public class JsonBattleData : MonoBehaviour {
         	BattleDataInit();
         	//データを格納する
         	LitJsonDataInit();
-			if((string)json_data["battle"]["action_type"] != "save"){
+			if((string)json_data["battle"]["action_type"] != CommonUtilities.SAVE_POS){
 	        	GameController.continueBattle = true;
 			}
         }
