@@ -195,9 +195,9 @@ public class EffectParentClass : MonoBehaviour {
 		
 		//決められた順番で文字を出現させる
 		float delay = 0;
-		int []ary = {0, 3, 1, 2, 0, 5, 7, 6, 8};
+		int []appear_order = {0, 3, 1, 2, 0, 5, 7, 6, 8};
 		for(int i = 0; i < num.Length; i++){
-			delay = ary[i] * 0.1f;
+			delay = appear_order[i] * 0.1f;
 			if(num[i] == -1)continue;
 			
 			SpriteRenderer text = transform.Find("GameEndText/EndText" + (i + 1)).GetComponent<SpriteRenderer>(); 

@@ -11,7 +11,7 @@ public class WebViewSEController : MonoBehaviour {
     //private
 
     private static int bgm_id;
-    private int index = 36;
+    private int first_se_id = 36;
 
     static bool init_flag = false;
 
@@ -35,9 +35,9 @@ public class WebViewSEController : MonoBehaviour {
       if(WebViewController.game_start_init){
 
             if(NativePlugin.instance.se_id != 0){
-                int tmp = NativePlugin.instance.se_id -index;
-                if(-1<tmp && tmp < 15){
-                    audio.PlayOneShot(audio_se_holder[tmp]);
+                int se_index = NativePlugin.instance.se_id -first_se_id;
+                if(-1<se_index && se_index < 15){
+                    audio.PlayOneShot(audio_se_holder[se_index]);
                 }
 
                 NativePlugin.instance.se_id = 0;
