@@ -72,9 +72,9 @@ public class RuleTests
 	public void Skill_pattern_and_limits()
 	{
 		Play.Rules(d => d["team"]["character"]["3"]["data_default_skill"]["motion_timing"] = 2);
-		Assert.True(Controller.SkilPtnChk(1));
-		Assert.False(Controller.SkilPtnChk(2));
-		Assert.False(Controller.SkilPtnChk(3));
+		Assert.True(Controller.SkillPtnChk(1));
+		Assert.False(Controller.SkillPtnChk(2));
+		Assert.False(Controller.SkillPtnChk(3));
 		Play.Rules(d => d["team"]["character"]["3"]["data_default_skill"]["card_select_count"] = -1);
 		Controller.SkillLevelSub();
 		Assert.Equal(new[] { 2, 0, 0 }, Enumerable.Range(0, 3).Select(i => (int)Play.Data["battle"]["skill_limit"][i]));

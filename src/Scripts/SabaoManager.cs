@@ -234,7 +234,7 @@ public class SabaoParentClass : MonoBehaviour {
 	// LeaderSkillのフラグをセットする
 	public void InitSabaoHasSkill() {
 		for (int i = 0; i < JsonBattleData.teamLength; i ++) {
-			sabao_children[i].has_skill = Controller.SkilPtnChk(i + 1);
+			sabao_children[i].has_skill = Controller.SkillPtnChk(i + 1);
 		}
 	}
 

@@ -80,7 +80,7 @@ public class Controller : MonoBehaviour {
     public static void SkillLevelSub() {
 
         for( int i = 1 ; i <= JsonBattleData.teamLength ; i++ ) {
-            if( SkilPtnChk( i ) ) {
+            if( SkillPtnChk( i ) ) {
                 if( ( int )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "data_default_skill" ][ "card_select_count" ] != -1 ) {
                     int checkSelectCount = ( int )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "data_default_skill" ][ "card_select_count" ];
                     int defaultLevel = ( int )JsonBattleData.json_data[ "team" ][ "character" ][ "" + i ][ "data_default_skill" ][ "default_skill_level" ];
@@ -93,7 +93,7 @@ public class Controller : MonoBehaviour {
     }
 
 
-    public static bool SkilPtnChk( int sabao ) {
+    public static bool SkillPtnChk( int sabao ) {
         string jsonSkillCheck = JsonMapper.ToJson( JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "data_default_skill" ] );
 
         if( jsonSkillCheck == "\"null\"" ) {
@@ -253,7 +253,7 @@ public class Controller : MonoBehaviour {
         double calcAtkPt = 0;
 
         //基本攻撃力 * 属性補正値 = 補正後攻撃力
-        baseAtkPt = atkPt * ChkAtrEfect( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "attribute_color" ],
+        baseAtkPt = atkPt * ChkAtrEffect( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "attribute_color" ],
                                          ( string )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + enemy ][ "attribute_color" ] );
 
         //補正後攻撃力 * 連撃倍率 - 防御力(均等割り) = 物理攻撃力
@@ -454,12 +454,12 @@ public class Controller : MonoBehaviour {
         } else {
             if( ( int )JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "data_default_skill" ][ "effect_type" ] == 1 ) {
                 
-                float tmp = ( int )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + enemy ][ "max_hitpoint" ];
-                sklAtkPT = Mathf.RoundToInt( tmp * ( atkPt / 100f ) );
+                float maxHp = ( int )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + enemy ][ "max_hitpoint" ];
+                sklAtkPT = Mathf.RoundToInt( maxHp * ( atkPt / 100f ) );
                 
             } else {
                 //スキルダメージ*属性
-                sklAtkPT = atkPt * ChkAtrEfect( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "attribute_color" ],
+                sklAtkPT = atkPt * ChkAtrEffect( ( string )JsonBattleData.json_data[ "team" ][ "character" ][ "" + sabao ][ "attribute_color" ],
                                                 ( string )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + enemy ][ "attribute_color" ] );
                 
                 sklAtkPT -= ( int )JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + enemy ][ "defense" ];
@@ -476,7 +476,7 @@ public class Controller : MonoBehaviour {
 
     
     // 敵への属性効果係数
-    public static double ChkAtrEfect( string sabao_color, string enemy_color ) {
+    public static double ChkAtrEffect( string sabao_color, string enemy_color ) {
 
         if( ( sabao_color == "red" && enemy_color == "green" )
         ||  ( sabao_color == "blue" && enemy_color == "red" )

@@ -1177,7 +1177,7 @@ public class GameController : MonoBehaviour
 					JsonBattleData.json_data["battle"]["combo"] = combo;
 
 					//Enemy counter charged
-					SkillCntCht();
+					SkillCntChk();
 					
 					card_parent.BlowOffCard(currentNumber, select);
 					if(currentNumber <= 12){
@@ -1202,7 +1202,7 @@ public class GameController : MonoBehaviour
 				Constants.Log(high_or_low + "/Result:" + result);
 				
 				if (result != "ERR") {
-					SkillCntCht();
+					SkillCntChk();
 					
 					card_parent.BlowOffCard(currentNumber, select);
 
@@ -1437,7 +1437,7 @@ public class GameController : MonoBehaviour
 	///Skill Count up
 	/// </summary>
 	//======================================================================
-	private void SkillCntCht()
+	private void SkillCntChk()
 	{
 		string cnt = "スキル発動まで:";
 		for(int i = 0; i < JsonBattleData.teamLength; i++){

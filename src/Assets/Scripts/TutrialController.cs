@@ -253,7 +253,7 @@ public class TutrialController : MonoBehaviour
                         //以下チュートリアル前処理
                         card_parent.DealTheCards(currentNumber);
                         Controller.SkillLevelSub();
-                        SkillCntCht();
+                        SkillCntChk();
                         next_step = STEP.TUTRIAL_POP2;
                     }
                     break;
@@ -743,7 +743,7 @@ public class TutrialController : MonoBehaviour
                     card_parent.BlowOffCard(currentNumber, Constants.FOLD);//吹き飛ぶ
                     effect_parent.FoldTextMove();
                     JsonBattleData.json_data["battle"]["skill_limit"][0] = 1;//サバオが使える残すカード枚数を1に
-                    SkillCntCht();//サバオをタップできるか更新する
+                    SkillCntChk();//サバオをタップできるか更新する
                     sabao_parent.SetSabaoCanMoveSkillOrNot(0, true);//スキルを使えるように
                     card_parent.TurnUpCardHigh(currentNumber + 1);
                     currentNumber++;
@@ -1042,7 +1042,7 @@ public class TutrialController : MonoBehaviour
      */
     private void ControllerAfterMethod(AnimationParameter aniPara)
     {
-        SkillCntCht();
+        SkillCntChk();
         //クリア判定
         if (Controller.IsBattleClear())
         {
@@ -1061,7 +1061,7 @@ public class TutrialController : MonoBehaviour
      * サバオとスキル数をチェックして、
      * 使用回数余ってたらサバオを動かして使えることを伝える
      */
-    private void SkillCntCht()
+    private void SkillCntChk()
     {
         for (int i = 1; i <= JsonBattleData.teamLength; i++)
         {
