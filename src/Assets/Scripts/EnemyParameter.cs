@@ -229,17 +229,17 @@ public class EnemyParameter : MonoBehaviour {
 	}
 
 	// 敵死亡時のTween
-	private void TweenColorTo (GameObject tweenObje) 
+	private void TweenColorTo (GameObject tweenObj) 
 	{
 		transform.Find("EnemyWhite").gameObject.GetComponent<SpriteRenderer>().enabled = true;
-		iTween.ColorTo(tweenObje, iTween.Hash("a", 0, "time", 1.2f));
-		iTween.ShakePosition(tweenObje, iTween.Hash("x", 0, "time", 1.2f, "oncomplete", "OnCompleteTween",
-		                                          "oncompleteparams", tweenObje, "oncompletetarget", gameObject));
+		iTween.ColorTo(tweenObj, iTween.Hash("a", 0, "time", 1.2f));
+		iTween.ShakePosition(tweenObj, iTween.Hash("x", 0, "time", 1.2f, "oncomplete", "OnCompleteTween",
+		                                          "oncompleteparams", tweenObj, "oncompletetarget", gameObject));
 	}
 
-	public void OnCompleteTween (GameObject tweenObje)
+	public void OnCompleteTween (GameObject tweenObj)
 	{
-		iTween.Stop(tweenObje);
-		Destroy(tweenObje.gameObject);
+		iTween.Stop(tweenObj);
+		Destroy(tweenObj.gameObject);
 	}
 }

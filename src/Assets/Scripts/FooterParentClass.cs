@@ -85,8 +85,8 @@ public class FooterParentClass : MonoBehaviour {
 		}
 	}
 
-	public void MaskNumber(int num_maske) {
-		for(int i = 0; i < num_maske; i++) {
+	public void MaskNumber(int mask_count) {
+		for(int i = 0; i < mask_count; i++) {
 			history_masks.transform.Find("HistoryMask" + (int)JsonBattleData.json_data["card"]["card_number"][i]).gameObject.GetComponent<SpriteRenderer>().enabled = true;
 		}
 	}

@@ -78,7 +78,7 @@ public class ModalParentClass : MonoBehaviour {
 	/// @param select : MODAL_ID
 	/// </summary>
 	public void SetSmallModal(int btn_num, MODAL_ID select) {
-		string _change;
+		string wrapped_detail;
 		modal_flg = true;
 		modal_small.SetActiveRecursively(true);
 		GUIText title = modal_small.transform.Find("TitleText").gameObject.GetComponent<GUIText>();
@@ -114,56 +114,56 @@ public class ModalParentClass : MonoBehaviour {
 			break;
 		case MODAL_ID.SKILL1:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["1"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["1"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["1"]["data_default_skill"]["skill_name"] +
-						"】\n(" + _change + ")" + 
+						"】\n(" + wrapped_detail + ")" + 
 						"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.SKILL2:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["2"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["2"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["2"]["data_default_skill"]["skill_name"] +
-				"】\n(" + _change + ")" + 
+				"】\n(" + wrapped_detail + ")" + 
 				"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.SKILL3:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["3"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["3"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["3"]["data_default_skill"]["skill_name"] +
-						"】\n(" + _change + ")" + 
+						"】\n(" + wrapped_detail + ")" + 
 						"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.SKILL4:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["4"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["4"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["4"]["data_default_skill"]["skill_name"] +
-						"】\n(" + _change + ")" + 
+						"】\n(" + wrapped_detail + ")" + 
 						"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.SKILL5:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["5"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["5"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["5"]["data_default_skill"]["skill_name"] +
-						"】\n(" + _change + ")" + 
+						"】\n(" + wrapped_detail + ")" + 
 						"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.SKILL6:
 			// スキル内容が見きれてしまうので改行を入れる
-			_change = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["6"]["data_default_skill"]["skill_detail"], line);
+			wrapped_detail = GetOrikaeshiText((string)JsonBattleData.json_data["team"]["character"]["6"]["data_default_skill"]["skill_detail"], line);
 			
 			title.text = TITLE[5];
 			main.text = "【" + (string)JsonBattleData.json_data["team"]["character"]["6"]["data_default_skill"]["skill_name"] +
-						"】\n(" + _change + ")" + 
+						"】\n(" + wrapped_detail + ")" + 
 						"\n\nスキル発動しますか？";
 			break;
 		case MODAL_ID.RETIRE:

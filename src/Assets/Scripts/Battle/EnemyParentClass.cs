@@ -141,17 +141,17 @@ public class EnemyParentClass : MonoBehaviour {
             yield return new WaitForSeconds(0.5f);
             
             Vector3 drop_pos = enemy_children[id].transform.position;
-            GameObject eneChil_drop = Instantiate(Resources.Load("Prefab/DropPrefab")) as GameObject;
+            GameObject enemy_child_drop = Instantiate(Resources.Load("Prefab/DropPrefab")) as GameObject;
 
-            eneChil_drop.GetComponent<SpriteRenderer>().sprite = GameObject.Find("GameController").gameObject.GetComponent<SpriteHolder>().drop_holder[Constants.ChangeAttrFromStrToInt(enemy_children[id].attribute)];
-            eneChil_drop.gameObject.name = "EnemyDrop" + (id+1);  
-            eneChil_drop.transform.position = drop_pos;
-            eneChil_drop.transform.parent = enemy_children[id].transform;
-            eneChil_drop.renderer.sortingOrder = enemy_children[id].gauge.renderer.sortingOrder;
+            enemy_child_drop.GetComponent<SpriteRenderer>().sprite = GameObject.Find("GameController").gameObject.GetComponent<SpriteHolder>().drop_holder[Constants.ChangeAttrFromStrToInt(enemy_children[id].attribute)];
+            enemy_child_drop.gameObject.name = "EnemyDrop" + (id+1);  
+            enemy_child_drop.transform.position = drop_pos;
+            enemy_child_drop.transform.parent = enemy_children[id].transform;
+            enemy_child_drop.renderer.sortingOrder = enemy_children[id].gauge.renderer.sortingOrder;
             
-            eneChil_drop.renderer.enabled = true;
+            enemy_child_drop.renderer.enabled = true;
             
-            iTween.MoveTo( eneChil_drop, iTween.Hash(
+            iTween.MoveTo( enemy_child_drop, iTween.Hash(
                 "y", enemy_children[id].transform.position.y - 0.5f,
                 "time", 0.8f,
                 "easetype", iTween.EaseType.easeOutBounce
@@ -163,17 +163,17 @@ public class EnemyParentClass : MonoBehaviour {
     {
         for(int i=0; i < enemy_children.Length; i++){
             if(enemy_children[i].drop == 1){
-                GameObject eneChil_drop_move = GameObject.Find ("EnemyDrop" + (i+1)).gameObject;
+                GameObject enemy_child_drop_move = GameObject.Find ("EnemyDrop" + (i+1)).gameObject;
                 
-                eneChil_drop_move.SendMessage("StartKirakira");
+                enemy_child_drop_move.SendMessage("StartKirakira");
                 iTween.ShakePosition(
-                    eneChil_drop_move,
+                    enemy_child_drop_move,
                     iTween.Hash(
                         "x", -0.1f,
                         "y", -0.1f,
                         "time", 0.3,
                         "oncomplete", "DropMoveToTreasureAnime",
-                        "oncompleteparams", eneChil_drop_move,
+                        "oncompleteparams", enemy_child_drop_move,
                         "oncompletetarget", this.gameObject
                     )
                 );
