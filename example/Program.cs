@@ -9,7 +9,7 @@ namespace Example
 	{
 		public static int Main(string[] args)
 		{
-			if (args.Length == 0 || (args[0] != "home" && args.Length < 2))
+			if (args.Length == 0 || (args[0] == "battle" ? args.Length < 2 : args[0] == "tutorial" ? args.Length < 3 : args[0] != "home"))
 			{
 				Console.Error.WriteLine("usage: battle FILE [NEXT_FILE...] | tutorial 1|2 FILE | home   (gestures on standard input)");
 				return 2;

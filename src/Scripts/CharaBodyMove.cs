@@ -210,7 +210,7 @@ public class SabaoParameter : MonoBehaviour {
 
 
                 // 上下に動かす
-                float time = 0.017453292f * Time.frameCount % 60f;
+                float time = 0.017453292f * Time.frameCount % (2f * Mathf.PI);
                 float pos_x = (float)(Math.Cos(time + rx));
                 float pos_y = (float)(Math.Sin(time + ry));
 

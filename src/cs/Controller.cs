@@ -1,5 +1,6 @@
 using UnityEngine;
 using LitJson;
+using System.Globalization;
 
 /// <summary>
 /// ゲームの進行制御
@@ -206,7 +207,7 @@ public class Controller : MonoBehaviour {
             
             JsonBattleData.json_data[ "enemy" ][ "character" ][ "" + E_LOCKON ][ "hitpoint" ] = hpTemp;
 
-            Constants.Log("Sabao" + aParam.member[ 0 ] + "の攻撃:基本攻撃力" + baseAtkPt + "/今回の攻撃力" + atkPt +
+            Constants.Log("Sabao" + aParam.member[ i ] + "の攻撃:基本攻撃力" + baseAtkPt + "/今回の攻撃力" + atkPt +
                           "_Enemy"+ E_LOCKON +"HP:攻撃前" + beforeHP + "/攻撃後" + hpTemp );
 
             aParam.isDead[ i ] =  0;
@@ -269,7 +270,7 @@ public class Controller : MonoBehaviour {
                 baseAtkPt = baseAtkPt * (double)JsonBattleData.json_data[ "combo" ][ "" + combo ][ "attack_effect" ];
                 break;
             default:
-                if( double.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "attack_effect" ].ToString(), out calcTmpAtkPt ) ) {
+                if( double.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "attack_effect" ].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out calcTmpAtkPt ) ) {
                     baseAtkPt = baseAtkPt * calcTmpAtkPt;
                 } else if( int.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "attack_effect" ].ToString(), out calcInt ) ) {
                     baseAtkPt = baseAtkPt * calcInt;
@@ -552,7 +553,7 @@ public class Controller : MonoBehaviour {
                 break;
             default:
 
-                if( double.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "heal_effect" ].ToString(), out tmpHeal ) ) {
+                if( double.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "heal_effect" ].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmpHeal ) ) {
                     returnHeal = ( int )JsonBattleData.json_data[ "team" ][ "status" ][ "total_heal" ] * tmpHeal;
                 } else if( int.TryParse( JsonBattleData.json_data[ "combo" ][ "" + combo ][ "heal_effect" ].ToString(), out calcInt ) ) {
                     returnHeal = ( int )JsonBattleData.json_data[ "team" ][ "status" ][ "total_heal" ] * calcInt;
@@ -766,7 +767,7 @@ public class Controller : MonoBehaviour {
             JsonBattleData.json_data[ "card" ][ "card_attribute" ][ i ] = ( string )JsonBattleData.json_data[ "card" ][ "card_attribute" ][ swapIndex2 ];
             JsonBattleData.json_data["card"]["card_attribute"][swapIndex2] = attr;
             
-            if( i == 13 ) {
+            if( i == 12 ) {
                 isChanged = true;
             }
         }

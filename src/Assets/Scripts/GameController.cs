@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using Utilities;
 
 using LitJson;
@@ -195,7 +196,7 @@ public class GameController : MonoBehaviour
 						string effect_value = json_character_effect_list[i]["effect"].ToString();
 
 						if(Regex.IsMatch(effect_value, @"^[-+]?[0-9]*\.?[0-9]+$")){
-							effect = double.Parse(effect_value);
+							effect = double.Parse(effect_value, CultureInfo.InvariantCulture);
 						}
 						else{
 							effect = (int) json_character_effect_list[i]["effect"];
@@ -484,7 +485,7 @@ public class GameController : MonoBehaviour
 				select = Constants.NONE;
 				
 				if(Constants.touch_ok_flg){
-					if(!clear_flag || !gameover_flag){
+					if(!clear_flag && !gameover_flag){
 						if(!sp_effect_manager.IsPlayingMagicianEffectAnime){ // magic animation以外?
 							select = checkTouch();
 						}

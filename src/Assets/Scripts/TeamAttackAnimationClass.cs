@@ -74,7 +74,7 @@ public class TeamAttackAnimationClass : MonoBehaviour {
                 timer -= Time.deltaTime;
                 if (timer < 0 || animation_info.combo == -1) {
                     for (int i = 0; i < animation_info.member.Length; i++) {
-                        transform.parent.gameObject.SendMessage("PlaySabaoBurstSE", animation_info.member[0]);	// 転身SE再生
+                        transform.parent.gameObject.SendMessage("PlaySabaoBurstSE", animation_info.member[i]);	// 転身SE再生
                         sabao_parent.BurstSabao(animation_info.member[i] - 1, gameObject, speed);	// 表示中サバオの転身画像表示&Goodの星演出
                     }
                     next_step = STEP.BURSTING;//次へ

@@ -1070,7 +1070,7 @@ public class TutrialController : MonoBehaviour
             if (check)
             {
                 int cnt = (int)JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"];
-                JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] = cnt++;
+                JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] = ++cnt;
                 if ((int)JsonBattleData.json_data["team"]["character"]["" + i]["card_select_count"] >= (int)JsonBattleData.json_data["battle"]["skill_limit"][i - 1])
                 {
                     sabao_parent.SetSabaoCanMoveSkillOrNot(i - 1, true);//スキルを使えるように

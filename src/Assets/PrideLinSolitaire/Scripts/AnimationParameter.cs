@@ -66,6 +66,7 @@ public class AnimationParameter {
     {
         this.member = new int[max_member];
         this.target = new int[max_member];
+        this.healHp = new int[max_member];
         this.beforeHp = new int[max_member];
         this.atkPt = new int[max_member];
         this.atkAtr = new int[max_member];

@@ -16,6 +16,7 @@ public class WebViewSEController : MonoBehaviour {
     static bool init_flag = false;
 
 	void Start () {
+        bgm_id = 0;
         if(init_flag) {
             if(NativePlugin.instance.bgm_id != 0){
                 if (NativePlugin.instance.bgm_id != bgm_id) {
@@ -28,7 +29,6 @@ public class WebViewSEController : MonoBehaviour {
         {
             init_flag = true;
         }
-        bgm_id = 0;
     }
 	
 	void Update () {

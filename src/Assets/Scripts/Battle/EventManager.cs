@@ -68,7 +68,7 @@ public class ColosseumScore
 		int old_total_score = this.GetOldTotalScore ();
 		if (old_total_score > this.HighScore) {
 			return false;
-		} else if (Mathf.CeilToInt (this.CurrentBattleScore (has_perfect)) + old_total_score < this.HighScore) {
+		} else if (Mathf.CeilToInt (this.CurrentBattleScore (has_perfect)) + old_total_score <= this.HighScore) {
 			return false;
 		} else {
 			return true;
@@ -345,7 +345,7 @@ public class EventManager : MonoBehaviour
 
 	public void DestroyPerfectImage ()
 	{
-		Destroy (perfect_image);
+		Destroy (perfect_image.gameObject);
 	}
 
 	public void StartEventNewRecordAnimation (float delay)

@@ -19,7 +19,9 @@ public class MagicianSkill : MonoBehaviour {
     [SerializeField]
     Sprite[] stick_images;
     GameObject miss, hit, hit2, magician, kirakira1, kirakira2, cut_in_text, cut_in_glow;
-    Vector3 miss_pos, hit_pos, magician_pos, cut_in_text_pos, cut_in_glow_pos, miss_scale, hit_scale;
+    Vector3 miss_pos, hit_pos, magician_pos, cut_in_text_pos, cut_in_glow_pos, miss_scale, hit_scale, hit2_scale;
+    Quaternion hit_rotation, hit2_rotation;
+    Color hit2_color;
     ParticleSystem particle_magic;
     SpriteRenderer fade_mask;
     SpriteRenderer white;
@@ -56,10 +58,14 @@ public class MagicianSkill : MonoBehaviour {
         cut_in_glow_pos = cut_in_glow.transform.position;
         hit_pos = hit.transform.position;
         hit_scale = hit.transform.localScale;
+        hit_rotation = hit.transform.rotation;
+        hit2_scale = hit2.transform.localScale;
+        hit2_rotation = hit2.transform.rotation;
+        hit2_color = hit2.renderer.material.color;
 
     }
 
-    void Reset(){
+    void ResetAnimation(){
         miss.renderer.material.color = new Color(1, 1, 1, 1);
         miss.transform.position = miss_pos;
         miss.transform.localScale = miss_scale;
@@ -73,6 +79,10 @@ public class MagicianSkill : MonoBehaviour {
         hit.renderer.enabled = false;
         hit.transform.position = hit_pos;
         hit.transform.localScale = hit_scale;
+        hit.transform.rotation = hit_rotation;
+        hit2.transform.localScale = hit2_scale;
+        hit2.transform.rotation = hit2_rotation;
+        hit2.renderer.material.color = hit2_color;
     }
 
     public void StartAnimation(){
@@ -187,7 +197,7 @@ public class MagicianSkill : MonoBehaviour {
         }
         fade_mask.enabled = false;
         icon.StopIllumining();
-        Reset();
+        ResetAnimation();
         on_end_animation();
     }
 
