@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Example;
 using LitJson;
@@ -23,22 +24,33 @@ public class EventTests
 	[Fact]
 	public void Colosseum_shows_the_score_and_the_magician_turns_a_miss_into_a_hit()
 	{
-		App app = Play.Start(Play.Battle(Colosseum));
-		Assert.Equal(new[] { "times_number0", "times_number8", "times_number2" },
-			new[] { "0", "1", "2" }.Select(n => Digit("ColosseumScoreBoard/" + n)));
-		Assert.False(Play.Find("ColosseumScoreBoard/3").GetComponent<SpriteRenderer>().enabled);
-		Assert.Equal("times_number2", Digit("MagicianSkill/MagicianSkillIcon/0"));
-		app.Gesture(Play.Winning());
-		app.Gesture(Play.Winning());
-		app.Gesture(Play.Losing());
-		app.Run(8);
-		Assert.Equal(500, Play.TeamHp);
-		Assert.Equal(3, (int)Play.Data["battle"]["combo"]);
-		Assert.Equal(4, Play.Current);
-		Assert.Equal("1", Play.Data["appendix"]["character_effect"][0]["effect"].ToString());
-		Assert.Equal("times_number1", Digit("MagicianSkill/MagicianSkillIcon/0"));
-		Assert.True(Constants.touch_ok_flg);
-		Assert.Empty(Host.errors);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device that writes 1,5
+		try
+		{
+			App app = Play.Start(Play.Battle(Colosseum));
+			Assert.Equal(new[] { "times_number0", "times_number8", "times_number2" },
+				new[] { "0", "1", "2" }.Select(n => Digit("ColosseumScoreBoard/" + n)));
+			Assert.False(Play.Find("ColosseumScoreBoard/3").GetComponent<SpriteRenderer>().enabled);
+			Assert.Equal("times_number2", Digit("MagicianSkill/MagicianSkillIcon/0"));
+			app.Gesture(Play.Winning());
+			app.Gesture(Play.Winning());
+			app.Gesture(Play.Winning());
+			app.Gesture(Play.Losing());
+			app.Run(8);
+			Assert.Equal(500, Play.TeamHp);
+			Assert.Equal(4, (int)Play.Data["battle"]["combo"]);
+			Assert.Equal(5, Play.Current);
+			Assert.Equal(99060, Play.EnemyHp(1));
+			Assert.Equal("1", Play.Data["appendix"]["character_effect"][0]["effect"].ToString());
+			Assert.Equal("times_number1", Digit("MagicianSkill/MagicianSkillIcon/0"));
+			Assert.True(Constants.touch_ok_flg);
+			Assert.Equal(Vector3.one, Play.Find("MagicianSkill/HitText2").transform.localScale);
+			Assert.Equal(1f, Play.Find("MagicianSkill/HitText2").renderer.material.color.a);
+			Assert.Equal(Vector3.zero, Play.Find("MagicianSkill/HitText").transform.eulerAngles);
+			Assert.Empty(Host.errors);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -82,5 +94,14 @@ public class EventTests
 		app.Gesture("bgm 0");
 		Assert.Null(audio.clip);
 		Assert.False(audio.loop);
+		NativePlugin.instance.bgm_id = 4;
+		app.Home();
+		app.Run(1);
+		audio = Play.Find("WebView").audio;
+		Assert.Equal("bgm4", audio.clip.name);
+		audio.Stop();
+		app.Gesture("bgm 4");
+		Assert.False(audio.isPlaying); // the track asked for again goes on, it is not played anew
+		Assert.Equal(2, Program.Main(new[] { "hoem", "example/data/battle.json" }));
 	}
 }

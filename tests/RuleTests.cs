@@ -152,17 +152,20 @@ public class RuleTests
 		int[] before = Enumerable.Range(1, 13).Select(Play.Card).OrderBy(n => n).ToArray();
 		string[] colours = Enumerable.Range(0, 13).Select(i => (string)d["card"]["card_attribute"][i]).OrderBy(c => c).ToArray();
 		UnityEngine.Random.seed = 3;
-		Controller.CardShuffle();
+		Assert.True(Controller.CardShuffle());
 		Assert.Equal(before, Enumerable.Range(1, 13).Select(Play.Card).OrderBy(n => n));
 		Assert.Equal(colours, Enumerable.Range(0, 13).Select(i => (string)d["card"]["card_attribute"][i]).OrderBy(c => c));
 	}
 
 	[Fact]
-	public void Colosseum_new_record_counts_the_perfect_point()
+	public void Colosseum_new_record_counts_the_perfect_point_and_a_tie_is_none()
 	{
 		ColosseumScore score = new ColosseumScore { HighScore = 360, PerfectPoint = 50 };
 		score.SetCurrentPointData(100, 20, 200, 30, 0);
 		Assert.False(score.IsNewRecord(false));
 		Assert.True(score.IsNewRecord(true));
+		score.HighScore = 350;
+		Assert.False(score.IsFirstNewRecord(false));
+		Assert.True(score.IsFirstNewRecord(true));
 	}
 }

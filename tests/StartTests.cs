@@ -22,6 +22,12 @@ public class StartTests
 		Assert.Equal("bgm2", Play.Find("AudioController").audio.clip.name);
 		Assert.Null(Play.Find("BossAnimeObject"));
 		Assert.Empty(Host.errors);
+		Transform sabao = Play.Find("Sabao1").transform;
+		for (Vector3 before = sabao.position; Time.frameCount < 3500; before = sabao.position)
+		{
+			app.Step();
+			Assert.True((before - sabao.position).magnitude < 0.01f); // floats on smoothly however long the battle lasts
+		}
 	}
 
 	[Fact]

@@ -30,11 +30,13 @@ public class TutorialTests
 	[Fact]
 	public void Tutorial1_pop_ups_wait_for_touches_and_flicks_then_the_team_attacks_and_it_goes_home()
 	{
+		Assert.Equal(2, Program.Main(new[] { "tutorial", "1" }));
 		App app = Play.Tutorial(1);
 		Assert.Equal("tutrial_pop_up0", PopUp());
 		Assert.Null(GameObject.Find("Card2"));
 		Gestures(app, "wait 1", "touch", "wait 1");
 		Assert.Equal("tutrial_pop_up1", PopUp());
+		Assert.Equal(1, (int)JsonBattleData.json_data["team"]["character"]["1"]["card_select_count"]);
 		Assert.NotNull(GameObject.Find("Card2"));
 		Gestures(app, "touch", "touch", "touch", "touch", "touch", "touch");
 		Assert.Equal("tutrial_pop_up7", PopUp());
