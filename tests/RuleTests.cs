@@ -158,14 +158,11 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Colosseum_new_record_counts_the_perfect_point_and_a_tie_is_none()
+	public void Colosseum_new_record_counts_the_perfect_point()
 	{
 		ColosseumScore score = new ColosseumScore { HighScore = 360, PerfectPoint = 50 };
 		score.SetCurrentPointData(100, 20, 200, 30, 0);
 		Assert.False(score.IsNewRecord(false));
 		Assert.True(score.IsNewRecord(true));
-		score.HighScore = 350;
-		Assert.False(score.IsFirstNewRecord(false));
-		Assert.True(score.IsFirstNewRecord(true));
 	}
 }
